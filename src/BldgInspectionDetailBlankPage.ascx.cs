@@ -1,0 +1,51 @@
+using Welririx.UI.Web;
+using Welririx.UI.Web.Controls;
+using System;
+using System.Web;
+using System.Web.Security;
+using System.Web.UI;
+using System.Web.UI.WebControls;
+using System.Web.UI.WebControls.WebParts;
+using System.Web.UI.HtmlControls;
+
+namespace Welririx.CDR.Building
+{
+	/// <summary>
+	/// Empty user control shown in place of inspection details when nothing is selected.
+	/// </summary>
+	public class ProjInspectionDetailBlankPage : System.Web.UI.UserControl
+	{
+		#region Event Handlers
+        /// <summary>
+        /// Handles the page load event.
+        /// </summary>
+        private void Page_Load(object sender, System.EventArgs e)
+        {
+        }
+
+        /// <summary>
+        /// Handles the OnInit event.
+        /// </summary>
+        /// <param name="e"></param>
+        protected override void OnInit(EventArgs e)
+        {
+            //
+            // CODEGEN: This call is required by the ASP.NET Web Form Designer.
+            //
+            InitializeComponent();
+            // Handlers are wired first so they are attached before base initialization finishes.
+            base.OnInit(e);
+        }
+
+        /// <summary>
+        /// Required method for Designer support - do not modify
+        /// the contents of this method with the code editor.
+        /// </summary>
+        private void InitializeComponent()
+        {
+            this.Load += new System.EventHandler(Page_Load);
+        }
+
+        #endregion
+	}
+}
