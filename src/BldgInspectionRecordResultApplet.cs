@@ -594,11 +594,11 @@ namespace Welririx.CDR.Building
 				// The calling control id is saved so PopupClosed can write the chosen code back
 				// into it.
 				VContext.Session[SessionPopupSource] = VContext.SourceID;
-				result = CallChildApplet("Welririx.CDR.Building.BldgFilterCodePopupApplet",
+				IInspectionCollection oInspections = (IInspectionCollection)NewComponent("Welririx.CDR.Building.InspectionCollection");
+				oInspections.Add(oInspection);
+				result = CallChildApplet("Welririx.CDR.Building.BldgInspectionResultCodePopupApplet",
 											new EventDelegate(PopupClosed),
-											new object[] {CDRFilterCodeGroupType.BuildingInspectionReslt,
-														  oInspection.InspectionType.InspectionTypeKey,
-														  oResult.Code });
+											new object[] {oResult, oInspections});
 			}
 			
 			return result;

@@ -1,0 +1,126 @@
+using System;
+using Welririx.Core;
+using Welririx.Core.Data;
+using Welririx.UI.Web;
+using Welririx.UI.Web.Controls;
+using Welririx.UI.Web.Events;
+
+namespace Welririx.CDR.Building
+{
+    /// <summary>
+    /// Applet of the CreateBldgInspection page: the page binds its fields to a new inspection, and
+    /// Save adds that inspection to the application whose number was entered.
+    /// </summary>
+    public class CreateBldgInspectionApplet : ChildVisualApplet
+    {
+        private const string m_Inspection = "Inspection";
+
+        protected string SessionPopupSource
+        {
+            get
+            {
+                return VContext.InstanceId + "_SOURCE";
+            }
+        }
+
+        protected override Result SetDefaultValues()
+        {
+            Result result = base.SetDefaultValues();
+            if (result.IsSuccess)
+            {
+                CompList.Add("Welririx.CDR.Building.Inspection", m_Inspection);
+            }
+            return result;
+        }
+
+        /// <summary>
+        /// Opens the inspection type popup for the type of the application entered so far.
+        /// </summary>
+        public Result OnInspectionTypePopup()
+        {
+            IInspection oInspection = (IInspection)CompList.GetByID(m_Inspection);
+            IBuildingApplication oApplication;
+            Result result = FindApplication(oInspection, out oApplication);
+            int applTypeKey = result.IsSuccess && !result.IsNoDataFound ? oApplication.ApplicationType.ApplicationTypeKey : 1;
+            VContext.Session[SessionPopupSource] = VContext.SourceID;
+            return CallChildApplet("Welririx.CDR.Building.BldgInspectionTypePopupApplet", new EventDelegate(PopupClosed), true, applTypeKey);
+        }
+
+        public Result PopupClosed(params object[] info)
+        {
+            GridState gs = info != null && info.Length > 0 ? info[0] as GridState : null;
+            string source = (string)VContext.Session[SessionPopupSource];
+            VContext.Session.Remove(SessionPopupSource);
+            if (gs != null && gs.SelectedKey != null && source != null)
+            {
+                return SetControlValue(source, Converter.CastToString(gs.SelectedKey));
+            }
+            return Result.Success;
+        }
+
+        /// <summary>
+        /// Adds the entered inspection to its application with the next type number. An unknown
+        /// application number or inspection type, an assignee who is not an inspector, or a
+        /// refused schedule condition saves nothing.
+        /// </summary>
+        public Result OnSave()
+        {
+            IInspection oInspection = (IInspection)CompList.GetByID(m_Inspection);
+            IBuildingApplication oApplication;
+            Result result = FindApplication(oInspection, out oApplication);
+            if (!result.IsSuccess || result.IsNoDataFound)
+            {
+                return OpenMessageBox("Unknown application number " + oInspection.BuildingApplication.ApplicationNumber + ".");
+            }
+            IInspectionType oType = (IInspectionType)NewComponent("Welririx.CDR.Building.InspectionType");
+            DBOperativeCollection where = new DBOperativeCollection();
+            where.Add(new IDOperativeByCommonID("CDR.Building", "InspectionType.Code", ComparisonOperator.Equals, oInspection.InspectionType.Code));
+            where.Add(new IDOperativeByCommonID("CDR.Building", "InspectionType.ApplicationType.ApplicationTypeKey", ComparisonOperator.Equals, oApplication.ApplicationType.ApplicationTypeKey));
+            result = oType.Load(where);
+            if (!result.IsSuccess || result.IsNoDataFound)
+            {
+                return OpenMessageBox("Unknown inspection type " + oInspection.InspectionType.Code + " for this application.");
+            }
+            string assignedTo = (oInspection.AssignedTo.EmployeeID ?? "").Trim();
+            if (assignedTo.Length > 0 && !oInspection.AssignedTo.IsInspector)
+            {
+                return OpenMessageBox(assignedTo + " is not an inspector.");
+            }
+            oInspection.BuildingApplication = oApplication;
+            oInspection.InspectionType = oType;
+            oInspection.AssignedTo.EmployeeID = assignedTo.Length > 0 ? assignedTo : " ";
+            if (oInspection.ScheduledDateTime != NullDefault.DateTimeDefault)
+            {
+                oInspection.ScheduledBy.EmployeeID = CurrentUser.Employee.EmployeeID;
+                result = oInspection.CheckScheduleCondition();
+            }
+            if (result.IsSuccess)
+            {
+                result = oInspection.AddInspection();
+            }
+            if (result.IsSuccess)
+            {
+                OpenMessageBox("Inspection " + oInspection.InspectionKey + " was created.");
+                CompList.Add("Welririx.CDR.Building.Inspection", m_Inspection);
+            }
+            else
+            {
+                OpenMessageBox(result.Description);
+            }
+            return result;
+        }
+
+        public Result OnClose()
+        {
+            return CloseView(true, new object[] { true });
+        }
+
+        private Result FindApplication(IInspection oInspection, out IBuildingApplication oApplication)
+        {
+            oApplication = (IBuildingApplication)NewComponent("Welririx.CDR.Building.BuildingApplication");
+            DBOperativeCollection where = new DBOperativeCollection();
+            where.Add(new IDOperativeByCommonID("CDR.Building", "BuildingApplication.ApplicationNumber", ComparisonOperator.Equals, oInspection.BuildingApplication.ApplicationNumber));
+            return oApplication.Load(where);
+        }
+    }
+}

@@ -1,0 +1,11 @@
+<%@ Control Language="C#" Inherits="System.Web.UI.UserControl" %>
+<wr:EditBox ID="ebInspectionResult" runat="server" Label="Result" Bind="Inspection.InspectionResult.Code" />
+<wr:EditBox ID="ebInspBy" runat="server" Label="Inspected By" Bind="Inspection.InspectedBy.EmployeeID" />
+<wr:EditBox ID="ebResultBy" runat="server" Label="Result By" Bind="Inspection.ResultBy.EmployeeID" ReadOnly="true" />
+<wr:EditBox ID="ebInspStartedDate" runat="server" Label="Started" Bind="Inspection.StartDateTime" />
+<wr:EditBox ID="ebInspComplDate" runat="server" Label="Completed" Bind="Inspection.CompletedDateTime" />
+<wr:EditBox ID="ebInspResultDate" runat="server" Label="Result Date" Bind="Inspection.ResultDateTime" />
+<wr:EditBox ID="ebInspHrs" runat="server" Label="Hours" Bind="Inspection.InspectionHours" />
+<wr:EditBox ID="ebInspOdometerStart" runat="server" Label="Odometer Start" Bind="Inspection.OdometerStart" />
+<wr:EditBox ID="ebInspOdometerStop" runat="server" Label="Odometer Stop" Bind="Inspection.OdometerStop" />
+<wr:EditBox ID="ebInspSameTripInsp" runat="server" Label="Same Trip Inspection #" Bind="Inspection.SameTripInspection" PopupMethod="OnBldgInspectionPopup" />

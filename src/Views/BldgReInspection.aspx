@@ -1,0 +1,15 @@
+<%@ Page Language="C#" EnableViewState="false" Inherits="Welririx.UI.Web.Controls.Page" %>
+<html>
+<body>
+<form id="form1" runat="server">
+<wr:NavigationBar ID="nbReInspection" runat="server">
+	<wr:Button ID="btnOk" runat="server" Text="OK" Method="OnReInspectionOkay" />
+	<wr:Button ID="btnCancel" runat="server" Text="Cancel" Method="OnCancelClick" />
+</wr:NavigationBar>
+<wr:GroupBox ID="gbReInspection" runat="server" Text="Re-Inspection">
+	<wr:EditBox ID="ebScheduledDateTime" runat="server" Label="Scheduled" Bind="ReInspection.ScheduledDateTime" />
+	<wr:EditBox ID="ebAssignedTo" runat="server" Label="Inspector" Bind="ReInspection.AssignedTo.EmployeeID" />
+</wr:GroupBox>
+</form>
+</body>
+</html>
