@@ -74,12 +74,9 @@ namespace Welririx.CDR.Building
 
 				if(result.IsSuccess && inspections.Count > 0)
 				{
-					// Loop through the days between the start and end date
+					// Loop through the days between the start and end date, both included.
 					DateTime processingDate;
-					// The loop stops before EndRange, so inspections on the EndRange day are
-					// loaded but never counted. For example, BeginRange 1st and EndRange 31st
-					// produce summary items for the 1st through the 30th.
-					for(processingDate = oItems.BeginRange; processingDate < oItems.EndRange; processingDate = processingDate.AddDays(1))
+					for(processingDate = oItems.BeginRange; processingDate <= oItems.EndRange; processingDate = processingDate.AddDays(1))
 					{
 						// Count the inspections we have for the current processing date.
 						int inspectionCount = 0;

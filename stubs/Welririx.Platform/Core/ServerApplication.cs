@@ -213,6 +213,11 @@ namespace Welririx.Core
             try
             {
                 object method = Provider.Default.ExecuteScalar("SELECT METHOD FROM HANDLER WHERE HANDLERKEY = @p0", handlerKey);
+                if (method == null)
+                {
+                    // No handler row (a key of 1 or less): nothing to run, no output.
+                    return result;
+                }
                 string methodName = method == null ? "" : method.ToString().Trim();
                 int dot = methodName.LastIndexOf('.');
                 if (dot <= 0)
