@@ -379,7 +379,7 @@ namespace Welririx.CDR.Building
 				expiryFilter.Add<IInspection>((IInspection x) => x.BuildingApplication.ExpireDateTime == default(DateTime?));
 				// The two expiry tests are ORed with each other and ANDed to the rest: the permit
 				// either expires after today or has no expiry date.
-				whereClause.Add(new IDOpNestCollection(expiryFilter, Concatinator.And, Concatinator.Or));
+				whereClause.Add(new IDOpNestCollection(expiryFilter, Concatinator.Or, Concatinator.And));
 				DataSource dataSource = new DataSource();
 				if (dataSource != null)
 				{
