@@ -393,7 +393,7 @@ namespace Welririx.CDR.Building
                             whereClause.Add(new IDOperativeByCommonID("CDR.Building", inspResultGrplink + "." + inspResult + ".Description", ComparisonOperator.Like, objInsResult.Description));
                         }
                         // Check if the check box is enabled. It really shouldn't be null.
-                        if (GetDecoratedName("cbEffectiveOnly") == null || (bool)GetControlValue(GetDecoratedName("cbEffectiveOnly")))
+                        if (GetDecoratedName("ckEffectiveOnly") == null || (bool)GetControlValue(GetDecoratedName("ckEffectiveOnly")))
                         {
                             DBOperativeCollection effectVDate = new DBOperativeCollection();
                             effectVDate.Add(new IDOperativeByCommonID("CDR.Building", inspResultGrplink + "." + inspResult + ".EffectiveDate", ComparisonOperator.IsNull, "null"));
