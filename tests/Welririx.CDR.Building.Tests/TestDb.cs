@@ -16,12 +16,22 @@ namespace Welririx.CDR.Building.Tests
         public TestDb()
         {
             Path = System.IO.Path.Combine(System.IO.Path.GetTempPath(), "bldgtest-" + Guid.NewGuid().ToString("N") + ".db");
-            string root = AppDomain.CurrentDomain.BaseDirectory;
-            while (!File.Exists(System.IO.Path.Combine(root, "src/Database/schema.sql")))
-                root = Directory.GetParent(root).FullName;
+            string root = Root;
             Exec(File.ReadAllText(System.IO.Path.Combine(root, "stubs/Welririx.Platform/platform.sql")));
             Exec(File.ReadAllText(System.IO.Path.Combine(root, "src/Database/schema.sql")));
             ServerApplication.DatabasePath = Path;
+        }
+
+        /// <summary>The repository's root folder.</summary>
+        public static string Root
+        {
+            get
+            {
+                string root = AppDomain.CurrentDomain.BaseDirectory;
+                while (!File.Exists(System.IO.Path.Combine(root, "src/Database/schema.sql")))
+                    root = Directory.GetParent(root).FullName;
+                return root;
+            }
         }
 
         public void Exec(string sql)
