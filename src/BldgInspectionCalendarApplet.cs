@@ -204,6 +204,8 @@ namespace Welririx.CDR.Building
 
                 if (result.IsSuccess)
                 {
+                    inspection.AssignedTo.EmployeeID = empid;
+                    inspection.ScheduledDateTime = startDate;
                     // Execute the Schedule Condition on the insp type so that we can determine if this new date it valid.
                     object condValue;
                     result = ServerApplication.InvokeSpecificEvent(
@@ -224,8 +226,6 @@ namespace Welririx.CDR.Building
                     {
                         // Besides the date and assignee, the current user is recorded as the
                         // scheduler.
-                        inspection.AssignedTo.EmployeeID = empid;
-                        inspection.ScheduledDateTime = startDate;
                         inspection.ScheduledBy.EmployeeID = CurrentUser.Employee.EmployeeID;
                         result = inspection.Update();
 
