@@ -65,6 +65,10 @@ namespace Welririx.CDR.Building
         /// </summary>
         public Result OnSave()
         {
+            if (!ValidatePageControls())
+            {
+                return Result.Success;
+            }
             IInspection oInspection = (IInspection)CompList.GetByID(m_Inspection);
             IBuildingApplication oApplication;
             Result result = FindApplication(oInspection, out oApplication);
@@ -98,16 +102,12 @@ namespace Welririx.CDR.Building
             {
                 result = oInspection.AddInspection();
             }
-            if (result.IsSuccess)
+            if (!result.IsSuccess)
             {
-                OpenMessageBox("Inspection " + oInspection.InspectionKey + " was created.");
-                CompList.Add("Welririx.CDR.Building.Inspection", m_Inspection);
+                return OpenMessageBox(result.Description);
             }
-            else
-            {
-                OpenMessageBox(result.Description);
-            }
-            return result;
+            OpenMessageBox("Inspection " + oInspection.InspectionKey + " was created.");
+            return CompList.Add("Welririx.CDR.Building.Inspection", m_Inspection);
         }
 
         public Result OnClose()

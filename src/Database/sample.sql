@@ -153,3 +153,9 @@ INSERT INTO BLDGINSPLOG (LOGKEY, APBLDGINSPKEY, LOGDTTM, LOGBY, DESCRIPTION) VAL
     (2, 2, datetime('now', 'start of month', '+1 days', '+10 hours'), 'INSP1', 'Result recorded: CORR'),
     (3, 3, datetime('now', 'start of month', '+4 days', '+10 hours'), 'INSP1', 'Result recorded: APPR'),
     (4, 6, datetime('now', 'start of month', '+2 days', '+12 hours'), 'INSP2', 'Result recorded: PART');
+
+-- An open inspection on the last day of the month (the calendar counts it).
+INSERT INTO BLDGINSP (APBLDGINSPKEY, INSPTYPEKEY, TYPENO, APBLDGKEY, LOC, CALLDTTM, CALLBY, SCHEDDTTM, SCHEDBY, ASSIGNEDTO, ISSCHEDULED, ISASSIGNED,
+                      TIMEPREF, INSPECTEDBY, RESULT, RESULTBY, ISPARTIAL, INSPHOURS, ODOMSTART, ODOMSTOP, SAMETRIPINSP, COMMENTS, INSPSTATUS, LASTMODDTTM) VALUES
+    (40, 5, 3, 3, 'Ground floor', datetime('now', 'start of month', '+8 days', '+9 hours'), 'CLERK', datetime('now', 'start of month', '+1 month', '-1 day', '+14 hours'), 'CLERK', 'INSP2', 'Y', 'Y',
+        'PM', ' ', ' ', ' ', 'N', 0, 0, 0, 0, 'Final electrical', ' ', datetime('now', 'start of month', '+8 days', '+9 hours'));
