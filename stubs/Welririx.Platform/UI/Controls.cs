@@ -88,7 +88,7 @@ namespace Welririx.UI.Web.Controls
     {
     }
 
-    /// <summary>Submit button running the public applet method named by Method.</summary>
+    /// <summary>Submit button running the public applet method named by Method (with the client id of the control CommandArgument names).</summary>
     public class Button : System.Web.UI.WebControls.Button
     {
         public Button()
@@ -318,6 +318,7 @@ namespace Welririx.UI.Web.Controls
             GridState state = m_state;
             state.Bind = Bind ?? state.Bind;
             state.KeyColumn = KeyColumn ?? state.KeyColumn;
+            state.SortColumn = SortColumn ?? state.SortColumn;
             state.MultiSelect = MultiSelect || state.MultiSelect;
             if (m_columns.Count > 0)
             {
@@ -327,7 +328,7 @@ namespace Welririx.UI.Web.Controls
                     state.Columns.Clear();
                     foreach (GridColumn c in m_columns)
                     {
-                        state.Columns.Add(new GridState.ColumnInfo { ID = c.ID, Header = c.Header, Bind = c.Bind ?? "", Zoom = c.Zoom, ZoomColumn = c.ZoomColumn, Hidden = c.HideAlways });
+                        state.Columns.Add(new GridState.ColumnInfo { ID = c.ID, Header = c.Header, Bind = c.Bind ?? "", Zoom = c.Zoom, ZoomColumn = c.ZoomColumn, Hidden = c.HideAlways, Source = c.SourceMoniker });
                     }
                 }
                 else
@@ -342,7 +343,7 @@ namespace Welririx.UI.Web.Controls
             {
                 foreach (GridState.ColumnInfo c in state.Columns)
                 {
-                    m_columns.Add(new GridColumn(c.ID, c.Header, c.Bind) { Zoom = c.Zoom, ZoomColumn = c.ZoomColumn, HideAlways = c.Hidden });
+                    m_columns.Add(new GridColumn(c.ID, c.Header, c.Bind) { Zoom = c.Zoom, ZoomColumn = c.ZoomColumn, HideAlways = c.Hidden, SourceMoniker = c.Source });
                 }
             }
         }

@@ -33,6 +33,9 @@ namespace Welririx.UI.Web.Controls
         /// <summary>Component collection the rows come from (CompList id[.property path]); null = rows from AddData.</summary>
         public string Bind { get; set; }
         public string KeyColumn { get; set; }
+
+        /// <summary>Data column the rows are ordered by on AddData.</summary>
+        public string SortColumn { get; set; }
         public bool MultiSelect { get; set; }
         public bool CanAdd { get; set; }
         public bool CanDelete { get; set; }
@@ -101,6 +104,12 @@ namespace Welririx.UI.Web.Controls
                     AddRow(raw);
                 }
             }
+            if (SortColumn != null)
+            {
+                List<GridRow> sorted = m_rows.OrderBy(r => RawValue(r, SortColumn)).ToList();
+                m_rows.Clear();
+                m_rows.AddRange(sorted);
+            }
             KeepExistingSelections();
             return Result.Success;
         }
@@ -164,6 +173,10 @@ namespace Welririx.UI.Web.Controls
 
         private static object ValueOf(Hashtable raw, ColumnInfo column)
         {
+            if (column.Source == "Welririx.Property.AddressColumnsApplet" && raw.ContainsKey(column.Bind + ".Street"))
+            {
+                return string.Join(", ", new[] { raw[column.Bind + ".Street"], raw[column.Bind + ".City"] }.Where(v => v != null));
+            }
             if (column.Bind != null && raw.ContainsKey(column.Bind))
             {
                 return raw[column.Bind];
@@ -251,6 +264,9 @@ namespace Welririx.UI.Web.Controls
             public string Zoom { get; set; }
             public string ZoomColumn { get; set; }
             public bool Hidden { get; set; }
+
+            /// <summary>SourceMoniker of the column: Welririx.Property.AddressColumnsApplet shows the address as "street, city".</summary>
+            public string Source { get; set; }
         }
 
         public class GridRow

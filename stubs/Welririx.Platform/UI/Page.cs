@@ -384,7 +384,8 @@ namespace Welririx.UI.Web.Controls
                 if (button != null && Request.Form[button.UniqueID] != null && !string.IsNullOrEmpty(button.Method))
                 {
                     applet.VContext.SourceID = button.ClientID;
-                    RunSafely(applet, () => applet.CallMethod(button.Method));
+                    System.Web.UI.Control argument = string.IsNullOrEmpty(button.CommandArgument) ? null : WebPageHelper.FindById(this, button.CommandArgument);
+                    RunSafely(applet, () => argument == null ? applet.CallMethod(button.Method) : applet.CallMethod(button.Method, argument.ClientID));
                 }
                 else if (edit != null && Request.Form[edit.UniqueID + "$popup"] != null)
                 {
