@@ -221,7 +221,7 @@ namespace Welririx.CDR.Building
 			{
 				object inspectorValue = base.GetControlValue("ebInspector");
 				string sEmployeeID = null;
-				if (inspectorValue != null)
+				if (inspectorValue != null && inspectorValue.ToString().Trim().Length > 0)
 				{
 					sEmployeeID = inspectorValue.ToString();
 				}
