@@ -12,7 +12,7 @@ namespace Welririx.Search
 {
     /// <summary>
     /// InitView(modal, [popup,] ascx[, wheres]) opens ~/Search.aspx holding the user control ascx. PerformSearch
-    /// builds where operatives from the bound criteria controls (text: starts with; SearchRange: from/to) plus the
+    /// builds where operatives from the bound criteria controls (text: starts with; SearchRange: from/to, a to-date takes in its whole day) plus the
     /// InitView wheres, selects the search grid's column binds and hands the table to LoadGridData.
     /// </summary>
     public abstract class SearchApplet : VisualApplet
@@ -162,7 +162,12 @@ namespace Welririx.Search
                     {
                         wheres.Add(new IDOperativeByCommonID(Product, bind, ComparisonOperator.GreaterThanEquals, range.From.Trim()));
                     }
-                    if (range.To.Trim().Length > 0)
+                    DateTime day;
+                    if (DateTime.TryParseExact(range.To.Trim(), "yyyy-MM-dd", System.Globalization.CultureInfo.InvariantCulture, System.Globalization.DateTimeStyles.None, out day))
+                    {
+                        wheres.Add(new IDOperativeByCommonID(Product, bind, ComparisonOperator.LessThan, day.AddDays(1)));
+                    }
+                    else if (range.To.Trim().Length > 0)
                     {
                         wheres.Add(new IDOperativeByCommonID(Product, bind, ComparisonOperator.LessThanEquals, range.To.Trim()));
                     }
