@@ -1,6 +1,8 @@
 <%@ Control Language="C#" Inherits="Welririx.CDR.Building.BldgInspectionPopup" %>
 <wr:GroupBox ID="gbSearchCriteria" runat="server" Text="Search Criteria">
 	<wr:SearchRange ID="srInspNo" runat="server" Label="Inspection #" Bind="Inspection.InspectionKey" />
+	<wr:EditBox ID="ebInspType" runat="server" Label="Inspection Type" Bind="Inspection.InspectionType.Code" />
+	<wr:EditBox ID="ebApplicationNumber" runat="server" Label="A/P #" Bind="Inspection.BuildingApplication.ApplicationNumber" />
 	<wr:UserControlContainer ID="uccAddress" runat="server" />
 </wr:GroupBox>
 <wr:SearchGridLayout ID="RG" runat="server" />

@@ -1,5 +1,6 @@
 <%@ Control Language="C#" Inherits="Welririx.CDR.Building.BldgInspectionTypePopup" %>
 <wr:EditBox ID="ebInspType" runat="server" Label="Inspection Type" Bind="InspectionType.Code" />
+<wr:EditBox ID="ebInspTypeDescription" runat="server" Label="Description" Bind="InspectionType.Description" />
 <wr:CheckBox ID="ckEffectiveOnly" runat="server" Text="Effective only" Checked="true" />
 <wr:UserControlContainer ID="uccAddress" runat="server" />
 <wr:SearchGridLayout ID="RG" runat="server" />

@@ -92,7 +92,7 @@ namespace Welririx.Core.Business
             }
         }
 
-        /// <summary>Reads a property: a reference is never null (created with its key, loads lazily); a collection is bound to this key.</summary>
+        /// <summary>Reads a property: a reference is never null (created with its key, loads lazily); a collection is bound to this key, and loaded on first read once this record is loaded.</summary>
         protected T Get<T>([CallerMemberName] string name = null)
         {
             PropMap prop = Map.Find(name);
@@ -216,6 +216,10 @@ namespace Welririx.Core.Business
                     bound.BindToParent(this, prop.ChildColumn);
                 }
                 m_collections[prop.Name] = collection;
+                if (LoadedFlag && DbValues.IsKeySet(PrimaryKey))
+                {
+                    ((Component)collection).Load();
+                }
             }
             return collection;
         }
