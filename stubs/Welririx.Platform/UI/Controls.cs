@@ -234,7 +234,23 @@ namespace Welririx.UI.Web.Controls
         public string SourceMoniker { get; set; }
         public string SourceMode { get; set; }
         public int Width { get; set; }
-        public bool HideAlways { get; set; }
+        private bool m_hideAlways;
+
+        /// <summary>Markup sets it once; a change by code afterwards sticks in the grid's state for the later requests.</summary>
+        public bool HideAlways
+        {
+            get { return m_hideAlways; }
+            set
+            {
+                m_hideAlways = value;
+                Grid grid = Parent as Grid;
+                GridState.ColumnInfo column = grid == null ? null : grid.State.Columns.FirstOrDefault(c => c.ID == ID);
+                if (column != null)
+                {
+                    column.Hidden = value;
+                }
+            }
+        }
 
         protected override void Render(HtmlTextWriter writer)
         {
@@ -328,13 +344,6 @@ namespace Welririx.UI.Web.Controls
                     foreach (GridColumn c in m_columns)
                     {
                         state.Columns.Add(new GridState.ColumnInfo { ID = c.ID, Header = c.Header, Bind = c.Bind ?? "", Zoom = c.Zoom, ZoomColumn = c.ZoomColumn, Hidden = c.HideAlways });
-                    }
-                }
-                else
-                {
-                    for (int i = 0; i < m_columns.Count; i++)
-                    {
-                        state.Columns[i].Hidden = m_columns[i].HideAlways;
                     }
                 }
             }

@@ -12,7 +12,8 @@ namespace Welririx.Search
 {
     /// <summary>
     /// InitView(modal, [popup,] ascx[, wheres]) opens ~/Search.aspx holding the user control ascx. PerformSearch
-    /// builds where operatives from the bound criteria controls (text: starts with; SearchRange: from/to) plus the
+    /// builds where operatives from the bound criteria controls (text: starts with, an empty box gives an empty value
+    /// that is not queried; SearchRange: from/to) plus the
     /// InitView wheres, selects the search grid's column binds and hands the table to LoadGridData.
     /// </summary>
     public abstract class SearchApplet : VisualApplet
@@ -82,7 +83,10 @@ namespace Welririx.Search
             {
                 for (int i = 0; i < wheres.Count; i++)
                 {
-                    all.Add(wheres[i]);
+                    if (!"".Equals(wheres[i].Value))
+                    {
+                        all.Add(wheres[i]);
+                    }
                 }
             }
             if (InitWheres != null)
@@ -167,7 +171,7 @@ namespace Welririx.Search
                         wheres.Add(new IDOperativeByCommonID(Product, bind, ComparisonOperator.LessThanEquals, range.To.Trim()));
                     }
                 }
-                else if (value is string && ((string)value).Trim().Length > 0)
+                else if (value is string)
                 {
                     wheres.Add(new IDOperativeByCommonID(Product, bind, ComparisonOperator.STARTSWITH, ((string)value).Trim()));
                 }
