@@ -15,7 +15,7 @@
 	<wr:EditBox ID="ebInspHrs" runat="server" Label="Hours" Bind="Inspection.InspectionHours" />
 	<wr:EditBox ID="ebInspOdometerStart" runat="server" Label="Odometer Start" Bind="Inspection.OdometerStart" />
 	<wr:EditBox ID="ebInspOdometerStop" runat="server" Label="Odometer Stop" Bind="Inspection.OdometerStop" />
-	<wr:EditBox ID="ebSameTripInspNo" runat="server" Label="Same Trip Inspection #" Bind="Inspection.SameTripInspection" PopupMethod="OnSameTripPopup" />
+	<wr:EditBox ID="ebSameTripInspNo" runat="server" Label="Same Trip Inspection #" Bind="Inspection.SameTripInspection" />
 </wr:GroupBox>
 <wr:UserControlContainer ID="uccSwap" runat="server" />
 </form>
