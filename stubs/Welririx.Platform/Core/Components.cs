@@ -563,9 +563,18 @@ namespace Welririx.Core.Business
             }
         }
 
-        public int Count { get { return m_items.Count; } }
+        public int Count { get { LoadChildren(); return m_items.Count; } }
 
-        public TItem this[int index] { get { return m_items[index]; } }
+        public TItem this[int index] { get { LoadChildren(); return m_items[index]; } }
+
+        /// <summary>A parent's children load the first time they are read (none added or loaded yet).</summary>
+        private void LoadChildren()
+        {
+            if (m_parent != null && !LoadedFlag && m_items.Count == 0 && DbValues.IsKeySet(m_parent.PrimaryKey))
+            {
+                Load();
+            }
+        }
 
         /// <summary>The parent's key when bound, else null.</summary>
         public override object PrimaryKey
@@ -593,12 +602,14 @@ namespace Welririx.Core.Business
         /// <summary>Sets found to the item with that key, or null.</summary>
         public Result FindByKey(object key, ref TItem found)
         {
+            LoadChildren();
             found = m_items.FirstOrDefault(i => DbValues.KeyEquals(i.PrimaryKey, key));
             return found == null ? Result.NoDataFound() : Result.Success;
         }
 
         public IEnumerator GetEnumerator()
         {
+            LoadChildren();
             return m_items.GetEnumerator();
         }
 
