@@ -15,7 +15,7 @@ namespace Welririx.UI.Web
         {
         }
 
-        /// <summary>Keys of the grid the viewer was zoomed from (next/previous order); null when not opened by a zoom.</summary>
+        /// <summary>Keys of the grid the viewer was zoomed or opened from (next/previous order); null when not opened from a grid.</summary>
         public ArrayList InfoKeys { get; set; }
 
         public object InfoKey { get; private set; }
@@ -100,13 +100,14 @@ namespace Welririx.UI.Web
 
         private object Neighbour(int step)
         {
-            if (InfoKeys == null || InfoKey == null)
+            object current = InfoKey ?? GetStateValue("InfoViewerInitVal");
+            if (InfoKeys == null || current == null)
             {
                 return "";
             }
             for (int i = 0; i < InfoKeys.Count; i++)
             {
-                if (Welririx.UI.Web.Controls.GridState.SameKey(InfoKeys[i], InfoKey))
+                if (Welririx.UI.Web.Controls.GridState.SameKey(InfoKeys[i], current))
                 {
                     int next = i + step;
                     return next >= 0 && next < InfoKeys.Count ? InfoKeys[next] : (object)"";

@@ -118,7 +118,13 @@ namespace Welririx.UI.Web
             Result result = SetDefaultValues();
             if (result.IsSuccess)
             {
-                result = CallMethod("InitView", args ?? new object[0]);
+                object[] initArgs = args ?? new object[0];
+                object[] callArgs;
+                if (initArgs.Length > 1 && MethodBinder.Find(GetType(), "InitView", initArgs, true, out callArgs) == null)
+                {
+                    initArgs = new object[] { initArgs };
+                }
+                result = CallMethod("InitView", initArgs);
             }
             return result;
         }
@@ -565,6 +571,11 @@ namespace Welririx.UI.Web
             child.OnCloseDelegate = onClose;
             child.VContext.SourceID = VContext.SourceID;
             m_children.Add(new VisualDelegate(moniker, child.InstanceId));
+            GridState source = VContext.ControlValues[VContext.SourceID ?? ""] as GridState;
+            if (PendingZoomKeys == null && source != null)
+            {
+                PendingZoomKeys = new ArrayList(source.Rows.Select(r => r.Key).ToList());
+            }
             if (PendingZoomKeys != null && child is InfoViewerApplet)
             {
                 ((InfoViewerApplet)child).InfoKeys = PendingZoomKeys;
