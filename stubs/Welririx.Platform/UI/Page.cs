@@ -157,7 +157,7 @@ namespace Welririx.UI.Web.Controls
             {
                 foreach (KeyValuePair<string, string> pair in CurrentApplet.ValidationMessages)
                 {
-                    if (pair.Key.Length == 0 || WebPageHelper.FindById(this, pair.Key) == null)
+                    if (pair.Key.Length == 0 || !(WebPageHelper.FindById(this, pair.Key) is EditBox))
                     {
                         messages.Add(pair.Value);
                     }
