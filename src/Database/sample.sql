@@ -153,3 +153,7 @@ INSERT INTO BLDGINSPLOG (LOGKEY, APBLDGINSPKEY, LOGDTTM, LOGBY, DESCRIPTION) VAL
     (2, 2, datetime('now', 'start of month', '+1 days', '+10 hours'), 'INSP1', 'Result recorded: CORR'),
     (3, 3, datetime('now', 'start of month', '+4 days', '+10 hours'), 'INSP1', 'Result recorded: APPR'),
     (4, 6, datetime('now', 'start of month', '+2 days', '+12 hours'), 'INSP2', 'Result recorded: PART');
+
+-- A partial visit that complies so far asks for compliance and the re-inspection in one popup.
+INSERT INTO BLDGINSPRESULT (CODE, DESCRIPTION, CHECKFORPARTIAL, RESULTACTION, AUTOCOMPLSTATUS, EFFECTIVEDATE, EXPIREDATE) VALUES
+    ('PARTOK', 'Partial, complies so far', 'Y', 2, ' ', NULL, NULL);
