@@ -96,7 +96,9 @@ INSERT INTO BLDGINSPDTLTYPE (APBLDGINSPDTLTYPEKEY, INSPTYPEKEY, ACCESSID, DESCRI
                 Set(a, "ebInspHrs", "Inspection.InspectionHours", "1.5");
                 Set(a, "ebInspOdometerStop", "Inspection.OdometerStop", "1215");
                 Set(a, "hcComments", "Inspection.Comments", "Done");
+                Assert.Equal(0, Insp(a).Log.Count);
                 Assert.True(a.CallMethod("OnRecordResultSave").IsSuccess);
+                Assert.Equal(1, Insp(a).Log.Count);
                 Assert.Equal("CANC|INSP2|INSP1|2030-01-07 09:00:00|1.5|1215.0|Done", Row(db, "RESULT,INSPECTEDBY,RESULTBY,STARTDTTM,INSPHOURS,ODOMSTOP,COMMENTS", "APBLDGINSPKEY = 3"));
                 Assert.NotNull(db.Scalar("SELECT RESULTDTTM FROM BLDGINSP WHERE APBLDGINSPKEY = 3"));
                 Assert.Equal("The inspection result was recorded.", a.Messages.Single());

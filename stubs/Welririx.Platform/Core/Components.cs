@@ -220,6 +220,12 @@ namespace Welririx.Core.Business
             return collection;
         }
 
+        /// <summary>Forgets the child collections read so far; they load again when next read.</summary>
+        internal void DropChildren()
+        {
+            m_collections.Clear();
+        }
+
         /// <summary>Loads the record the first time a non-key property is read, when the key names one and nothing was set since.</summary>
         private void LoadLazily()
         {

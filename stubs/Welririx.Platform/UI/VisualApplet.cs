@@ -609,9 +609,17 @@ namespace Welririx.UI.Web
             return Result.Success;
         }
 
-        /// <summary>Child applets read their components on their next render; nothing to push here.</summary>
+        /// <summary>Child views read their components on their next render; loaded child collections are read again then.</summary>
         public Result ToChildApplets()
         {
+            foreach (DictionaryEntry entry in CompList)
+            {
+                Component component = entry.Value as Component;
+                if (component != null)
+                {
+                    component.DropChildren();
+                }
+            }
             return Result.Success;
         }
 
