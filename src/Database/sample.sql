@@ -159,3 +159,6 @@ INSERT INTO BLDGINSP (APBLDGINSPKEY, INSPTYPEKEY, TYPENO, APBLDGKEY, LOC, CALLDT
                       TIMEPREF, INSPECTEDBY, RESULT, RESULTBY, ISPARTIAL, INSPHOURS, ODOMSTART, ODOMSTOP, SAMETRIPINSP, COMMENTS, INSPSTATUS, LASTMODDTTM) VALUES
     (40, 5, 3, 3, 'Ground floor', datetime('now', 'start of month', '+8 days', '+9 hours'), 'CLERK', datetime('now', 'start of month', '+1 month', '-1 day', '+14 hours'), 'CLERK', 'INSP2', 'Y', 'Y',
         'PM', ' ', ' ', ' ', 'N', 0, 0, 0, 0, 'Final electrical', ' ', datetime('now', 'start of month', '+8 days', '+9 hours'));
+-- A partial visit that complies so far asks for compliance and the re-inspection in one popup.
+INSERT INTO BLDGINSPRESULT (CODE, DESCRIPTION, CHECKFORPARTIAL, RESULTACTION, AUTOCOMPLSTATUS, EFFECTIVEDATE, EXPIREDATE) VALUES
+    ('PARTOK', 'Partial, complies so far', 'Y', 2, ' ', NULL, NULL);

@@ -92,7 +92,7 @@ namespace Welririx.Core.Business
             }
         }
 
-        /// <summary>Reads a property: a reference is never null (created with its key, loads lazily); a collection is bound to this key, and loaded on first read once this record is loaded.</summary>
+        /// <summary>Reads a property: a reference is never null (created with its key, loads lazily); a collection is bound to this key (it loads when first read).</summary>
         protected T Get<T>([CallerMemberName] string name = null)
         {
             PropMap prop = Map.Find(name);
@@ -216,12 +216,14 @@ namespace Welririx.Core.Business
                     bound.BindToParent(this, prop.ChildColumn);
                 }
                 m_collections[prop.Name] = collection;
-                if (LoadedFlag && DbValues.IsKeySet(PrimaryKey))
-                {
-                    ((Component)collection).Load();
-                }
             }
             return collection;
+        }
+
+        /// <summary>Forgets the child collections read so far; they load again when next read.</summary>
+        internal void DropChildren()
+        {
+            m_collections.Clear();
         }
 
         /// <summary>Loads the record the first time a non-key property is read, when the key names one and nothing was set since.</summary>
@@ -567,9 +569,18 @@ namespace Welririx.Core.Business
             }
         }
 
-        public int Count { get { return m_items.Count; } }
+        public int Count { get { LoadChildren(); return m_items.Count; } }
 
-        public TItem this[int index] { get { return m_items[index]; } }
+        public TItem this[int index] { get { LoadChildren(); return m_items[index]; } }
+
+        /// <summary>A parent's children load the first time they are read (none added or loaded yet).</summary>
+        private void LoadChildren()
+        {
+            if (m_parent != null && !LoadedFlag && m_items.Count == 0 && DbValues.IsKeySet(m_parent.PrimaryKey))
+            {
+                Load();
+            }
+        }
 
         /// <summary>The parent's key when bound, else null.</summary>
         public override object PrimaryKey
@@ -597,12 +608,14 @@ namespace Welririx.Core.Business
         /// <summary>Sets found to the item with that key, or null.</summary>
         public Result FindByKey(object key, ref TItem found)
         {
+            LoadChildren();
             found = m_items.FirstOrDefault(i => DbValues.KeyEquals(i.PrimaryKey, key));
             return found == null ? Result.NoDataFound() : Result.Success;
         }
 
         public IEnumerator GetEnumerator()
         {
+            LoadChildren();
             return m_items.GetEnumerator();
         }
 

@@ -118,7 +118,13 @@ namespace Welririx.UI.Web
             Result result = SetDefaultValues();
             if (result.IsSuccess)
             {
-                result = CallMethod("InitView", args ?? new object[0]);
+                object[] initArgs = args ?? new object[0];
+                object[] callArgs;
+                if (initArgs.Length > 1 && MethodBinder.Find(GetType(), "InitView", initArgs, true, out callArgs) == null)
+                {
+                    initArgs = new object[] { initArgs };
+                }
+                result = CallMethod("InitView", initArgs);
             }
             return result;
         }
@@ -565,6 +571,11 @@ namespace Welririx.UI.Web
             child.OnCloseDelegate = onClose;
             child.VContext.SourceID = VContext.SourceID;
             m_children.Add(new VisualDelegate(moniker, child.InstanceId));
+            GridState source = VContext.ControlValues[VContext.SourceID ?? ""] as GridState;
+            if (PendingZoomKeys == null && source != null)
+            {
+                PendingZoomKeys = new ArrayList(source.Rows.Select(r => r.Key).ToList());
+            }
             if (PendingZoomKeys != null && child is InfoViewerApplet)
             {
                 ((InfoViewerApplet)child).InfoKeys = PendingZoomKeys;
@@ -598,9 +609,17 @@ namespace Welririx.UI.Web
             return Result.Success;
         }
 
-        /// <summary>Child applets read their components on their next render; nothing to push here.</summary>
+        /// <summary>Child views read their components on their next render; loaded child collections are read again then.</summary>
         public Result ToChildApplets()
         {
+            foreach (DictionaryEntry entry in CompList)
+            {
+                Component component = entry.Value as Component;
+                if (component != null)
+                {
+                    component.DropChildren();
+                }
+            }
             return Result.Success;
         }
 
