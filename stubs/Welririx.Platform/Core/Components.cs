@@ -563,9 +563,22 @@ namespace Welririx.Core.Business
             }
         }
 
-        public int Count { get { return m_items.Count; } }
+        /// <summary>A parent's children load on first use.</summary>
+        private List<TItem> Items
+        {
+            get
+            {
+                if (m_parent != null && !LoadedFlag && DbValues.IsKeySet(m_parent.PrimaryKey))
+                {
+                    Load();
+                }
+                return m_items;
+            }
+        }
 
-        public TItem this[int index] { get { return m_items[index]; } }
+        public int Count { get { return Items.Count; } }
+
+        public TItem this[int index] { get { return Items[index]; } }
 
         /// <summary>The parent's key when bound, else null.</summary>
         public override object PrimaryKey
@@ -580,26 +593,26 @@ namespace Welririx.Core.Business
             {
                 return Result.Error("No item to add.");
             }
-            m_items.Add(item);
+            Items.Add(item);
             return Result.Success;
         }
 
         public Result Remove(TItem item)
         {
-            m_items.Remove(item);
+            Items.Remove(item);
             return Result.Success;
         }
 
         /// <summary>Sets found to the item with that key, or null.</summary>
         public Result FindByKey(object key, ref TItem found)
         {
-            found = m_items.FirstOrDefault(i => DbValues.KeyEquals(i.PrimaryKey, key));
+            found = Items.FirstOrDefault(i => DbValues.KeyEquals(i.PrimaryKey, key));
             return found == null ? Result.NoDataFound() : Result.Success;
         }
 
         public IEnumerator GetEnumerator()
         {
-            return m_items.GetEnumerator();
+            return Items.GetEnumerator();
         }
 
         public override Result Clear()
