@@ -89,6 +89,7 @@ namespace Welririx.UI.Web.Controls
                 RunSafely(applet, () => applet.RunInitialLoad());
                 RunTabRules();
                 RegisterControls(this, false);
+                KeepFirstLoadChanges();
             }
             if (post)
             {
@@ -331,6 +332,22 @@ namespace Welririx.UI.Web.Controls
                 }
             }
             return selectionChanged;
+        }
+
+        /// <summary>The browser keeps what the first load hid or disabled; later renders of the page redo it by command.</summary>
+        private void KeepFirstLoadChanges()
+        {
+            foreach (System.Web.UI.WebControls.WebControl control in WebPageHelper.All(this).OfType<System.Web.UI.WebControls.WebControl>().Where(c => c.ID != null).ToList())
+            {
+                foreach (CmdSetControlAttribute command in new[] { new CmdSetControlAttribute(control.ClientID, "Visible", false), new CmdSetControlAttribute(control.ClientID, "Enabled", false) })
+                {
+                    bool changed = command.Attribute == "Visible" ? !control.Visible && control.Parent.Visible : !control.Enabled;
+                    if (changed && !CurrentApplet.ClientCommands.Any(c => c.Key == command.Key))
+                    {
+                        CurrentApplet.Page.AddCommand(command);
+                    }
+                }
+            }
         }
 
         private static void Remember(VisualApplet applet, string key, string bind, bool required)
