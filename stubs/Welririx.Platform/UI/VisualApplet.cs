@@ -112,10 +112,15 @@ namespace Welririx.UI.Web
             return url + (url.Contains("?") ? "&" : "?") + "aid=" + InstanceId;
         }
 
-        /// <summary>SetDefaultValues, then the InitView overload that fits args.</summary>
+        /// <summary>SetDefaultValues, then the InitView overload that fits args (or takes them as one object[]).</summary>
         public Result Start(params object[] args)
         {
             Result result = SetDefaultValues();
+            object[] unused;
+            if (args != null && args.Length > 1 && MethodBinder.Find(GetType(), "InitView", args, true, out unused) == null)
+            {
+                args = new object[] { args };
+            }
             if (result.IsSuccess)
             {
                 result = CallMethod("InitView", args ?? new object[0]);
