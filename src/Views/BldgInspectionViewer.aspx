@@ -1,4 +1,4 @@
-<%@ Page Language="C#" EnableViewState="false" Inherits="Welririx.CDR.Building.BldgInspectionViewer" %>
+<%@ Page Language="C#" EnableViewState="false" Inherits="Welririx.CDR.Building.BldgInspectionViewer" EditApplet="Welririx.CDR.Building.BldgInspectionViewerApplet" %>
 <html>
 <body>
 <form id="form1" runat="server">
