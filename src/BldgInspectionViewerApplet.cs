@@ -1693,7 +1693,7 @@ namespace Welririx.CDR.Building
                   inspConstraintLstOp.Add(new IDOperativeByCommonID("CDR.Building", "Constraint.Milestone.ProcessStateKey", ComparisonOperator.Equals, oInspection.BuildingApplication.ProcessState.ProcessStateKey));
 
                   resCT = oBPInspConstraint.Load(inspConstraintLstOp);
-                  if (resCT.IsSuccess && !resCT.IsNoDataFound)
+                  if (resCT.IsSuccess)
                   {
                      if (oBPInspConstraint.Setting == CDRConstraintsEnum.NotRequired)
                      {
@@ -1714,7 +1714,7 @@ namespace Welririx.CDR.Building
                   inspConstraintLstOp.Add(new IDOperativeByCommonID("CDR.Building", "Constraint.Milestone.ProcessStateKey", ComparisonOperator.Equals, oInspection.BuildingApplication.ProcessState.ProcessStateKey));
 
                   resCT = oBPInspConstraint.Load(inspConstraintLstOp);
-                  if (resCT.IsSuccess && !resCT.IsNoDataFound)
+                  if (resCT.IsSuccess)
                   {
                      if (oBPInspConstraint.Setting == CDRConstraintsEnum.NotRequired)
                      {
@@ -1735,7 +1735,7 @@ namespace Welririx.CDR.Building
                   inspConstraintLstOp.Add(new IDOperativeByCommonID("CDR.Building", "Constraint.Milestone.ProcessStateKey", ComparisonOperator.Equals, oInspection.BuildingApplication.ProcessState.ProcessStateKey));
 
                   resCT = oBPInspConstraint.Load(inspConstraintLstOp);
-                  if (resCT.IsSuccess && !resCT.IsNoDataFound)
+                  if (resCT.IsSuccess)
                   {
                      if (oBPInspConstraint.Setting == CDRConstraintsEnum.NotRequired)
                      {
@@ -1756,7 +1756,7 @@ namespace Welririx.CDR.Building
                   inspConstraintLstOp.Add(new IDOperativeByCommonID("CDR.Building", "Constraint.Milestone.ProcessStateKey", ComparisonOperator.Equals, oInspection.BuildingApplication.ProcessState.ProcessStateKey));
 
                   resCT = oBPInspConstraint.Load(inspConstraintLstOp);
-                  if (resCT.IsSuccess && !resCT.IsNoDataFound)
+                  if (resCT.IsSuccess)
                   {
                      if (oBPInspConstraint.Setting == CDRConstraintsEnum.NotRequired)
                      {
@@ -1783,7 +1783,7 @@ namespace Welririx.CDR.Building
                   inspConstraintLstOp.Add(new IDOperativeByCommonID("CDR.Building", "Constraint.Milestone.ProcessStateKey", ComparisonOperator.Equals, oInspection.BuildingApplication.ProcessState.ProcessStateKey));
 
                   resCT = oBPInspConstraint.Load(inspConstraintLstOp);
-                  if (resCT.IsSuccess && !resCT.IsNoDataFound)
+                  if (resCT.IsSuccess)
                   {
                      if (oBPInspConstraint.Setting == CDRConstraintsEnum.NotRequired)
                      {
@@ -1804,7 +1804,7 @@ namespace Welririx.CDR.Building
                   inspConstraintLstOp.Add(new IDOperativeByCommonID("CDR.Building", "Constraint.Milestone.ProcessStateKey", ComparisonOperator.Equals, oInspection.BuildingApplication.ProcessState.ProcessStateKey));
 
                   resCT = oBPInspConstraint.Load(inspConstraintLstOp);
-                  if (resCT.IsSuccess && !resCT.IsNoDataFound)
+                  if (resCT.IsSuccess)
                   {
                      if (oBPInspConstraint.Setting == CDRConstraintsEnum.NotRequired)
                      {
@@ -1825,7 +1825,7 @@ namespace Welririx.CDR.Building
                   inspConstraintLstOp.Add(new IDOperativeByCommonID("CDR.Building", "Constraint.Milestone.ProcessStateKey", ComparisonOperator.Equals, oInspection.BuildingApplication.ProcessState.ProcessStateKey));
 
                   resCT = oBPInspConstraint.Load(inspConstraintLstOp);
-                  if (resCT.IsSuccess && !resCT.IsNoDataFound)
+                  if (resCT.IsSuccess)
                   {
                      if (oBPInspConstraint.Setting == CDRConstraintsEnum.NotRequired)
                      {
@@ -1846,7 +1846,7 @@ namespace Welririx.CDR.Building
                   inspConstraintLstOp.Add(new IDOperativeByCommonID("CDR.Building", "Constraint.Milestone.ProcessStateKey", ComparisonOperator.Equals, oInspection.BuildingApplication.ProcessState.ProcessStateKey));
 
                   resCT = oBPInspConstraint.Load(inspConstraintLstOp);
-                  if (resCT.IsSuccess && !resCT.IsNoDataFound)
+                  if (resCT.IsSuccess)
                   {
                      if (oBPInspConstraint.Setting == CDRConstraintsEnum.NotRequired)
                      {
@@ -1873,7 +1873,7 @@ namespace Welririx.CDR.Building
                   inspConstraintLstOp.Add(new IDOperativeByCommonID("CDR.Building", "Constraint.Milestone.ProcessStateKey", ComparisonOperator.Equals, oInspection.BuildingApplication.ProcessState.ProcessStateKey));
 
                   resCT = oBPInspConstraint.Load(inspConstraintLstOp);
-                  if (resCT.IsSuccess && !resCT.IsNoDataFound)
+                  if (resCT.IsSuccess)
                   {
                      if (oBPInspConstraint.Setting == CDRConstraintsEnum.NotRequired)
                      {
@@ -1900,7 +1900,7 @@ namespace Welririx.CDR.Building
                   inspConstraintLstOp.Add(new IDOperativeByCommonID("CDR.Building", "Constraint.Milestone.ProcessStateKey", ComparisonOperator.Equals, oInspection.BuildingApplication.ProcessState.ProcessStateKey));
 
                   resCT = oBPInspConstraint.Load(inspConstraintLstOp);
-                  if (resCT.IsSuccess && !resCT.IsNoDataFound)
+                  if (resCT.IsSuccess)
                   {
                      if (oBPInspConstraint.Setting == CDRConstraintsEnum.NotRequired)
                      {
@@ -1921,7 +1921,7 @@ namespace Welririx.CDR.Building
                   inspConstraintLstOp.Add(new IDOperativeByCommonID("CDR.Building", "Constraint.Milestone.ProcessStateKey", ComparisonOperator.Equals, oInspection.BuildingApplication.ProcessState.ProcessStateKey));
 
                   resCT = oBPInspConstraint.Load(inspConstraintLstOp);
-                  if (resCT.IsSuccess && !resCT.IsNoDataFound)
+                  if (resCT.IsSuccess)
                   {
                      if (oBPInspConstraint.Setting == CDRConstraintsEnum.NotRequired)
                      {
