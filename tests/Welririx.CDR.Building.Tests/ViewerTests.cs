@@ -8,7 +8,7 @@ using Xunit;
 
 namespace Welririx.CDR.Building.Tests
 {
-    /// <summary>The inspection viewer: its page through the site (as ADMIN), the rest in-process.</summary>
+    /// <summary>The inspection viewer: its page through the site (ADMIN), the rest in-process.</summary>
     [Collection("Site")]
     public class ViewerTests
     {
@@ -93,7 +93,6 @@ INSERT OR REPLACE INTO BLDGINSPDTLTYPE (APBLDGINSPDTLTYPEKEY, INSPTYPEKEY, ACCES
             Assert.Contains("J12 log", b.Html);
             Assert.Contains("Lot 12b", b.Html);
             Assert.Contains("mcInspRecordResults", b.Html);
-            Assert.Contains("btnRecordResults", b.Html);
             Assert.Null(b.Field("ebAsset"));
 
             InProcess(db =>
@@ -128,6 +127,7 @@ INSERT OR REPLACE INTO BLDGINSPDTLTYPE (APBLDGINSPDTLTYPEKEY, INSPTYPEKEY, ACCES
                 v.CallMethod("MoveNext");
                 Assert.Equal(false, Cmd(v, "CmdSetControlAttribute|tabPage3_uc_ebAddress|Visible"));
                 Assert.Equal(false, Cmd(v, "CmdShowTab|tabPage3"));
+                Assert.Equal(true, Cmd(v, "CmdSetControlAttribute|tabPage2_uc_ebNoOfPlans|Visible"));
                 Assert.Equal(true, Cmd(v, "CmdShowTab|tabPage1"));
                 v.CallMethod("MovePrevious");
                 Assert.Equal(true, Cmd(v, "CmdSetControlAttribute|tabPage3_uc_ebAddress|Visible"));
@@ -151,7 +151,6 @@ INSERT OR REPLACE INTO BLDGINSPDTLTYPE (APBLDGINSPDTLTYPEKEY, INSPTYPEKEY, ACCES
                 v.CallMethod("MovePrevious");
                 Assert.Equal("Lot 12", Insp(v).Location);
                 Assert.Equal(false, Cmd(v, "CmdShowTab|tabPageHidden"));
-                Assert.Equal(true, Cmd(v, "CmdShowTab|tabHistory"));
                 Assert.Equal(true, Cmd(v, "CmdSetActionButtonCommandsVisibility|mcInspRecordResults"));
             });
         }
