@@ -569,18 +569,22 @@ namespace Welririx.Core.Business
             }
         }
 
-        public int Count { get { LoadChildren(); return m_items.Count; } }
-
-        public TItem this[int index] { get { LoadChildren(); return m_items[index]; } }
-
-        /// <summary>A parent's children load the first time they are read (none added or loaded yet).</summary>
-        private void LoadChildren()
+        /// <summary>A parent's children load on first use.</summary>
+        private List<TItem> Items
         {
-            if (m_parent != null && !LoadedFlag && m_items.Count == 0 && DbValues.IsKeySet(m_parent.PrimaryKey))
+            get
             {
-                Load();
+                if (m_parent != null && !LoadedFlag && DbValues.IsKeySet(m_parent.PrimaryKey))
+                {
+                    Load();
+                }
+                return m_items;
             }
         }
+
+        public int Count { get { return Items.Count; } }
+
+        public TItem this[int index] { get { return Items[index]; } }
 
         /// <summary>The parent's key when bound, else null.</summary>
         public override object PrimaryKey
@@ -595,28 +599,26 @@ namespace Welririx.Core.Business
             {
                 return Result.Error("No item to add.");
             }
-            m_items.Add(item);
+            Items.Add(item);
             return Result.Success;
         }
 
         public Result Remove(TItem item)
         {
-            m_items.Remove(item);
+            Items.Remove(item);
             return Result.Success;
         }
 
         /// <summary>Sets found to the item with that key, or null.</summary>
         public Result FindByKey(object key, ref TItem found)
         {
-            LoadChildren();
-            found = m_items.FirstOrDefault(i => DbValues.KeyEquals(i.PrimaryKey, key));
+            found = Items.FirstOrDefault(i => DbValues.KeyEquals(i.PrimaryKey, key));
             return found == null ? Result.NoDataFound() : Result.Success;
         }
 
         public IEnumerator GetEnumerator()
         {
-            LoadChildren();
-            return m_items.GetEnumerator();
+            return Items.GetEnumerator();
         }
 
         public override Result Clear()

@@ -112,7 +112,7 @@ namespace Welririx.UI.Web
             return url + (url.Contains("?") ? "&" : "?") + "aid=" + InstanceId;
         }
 
-        /// <summary>SetDefaultValues, then the InitView overload that fits args.</summary>
+        /// <summary>SetDefaultValues, then the InitView overload that fits args (or takes them as one object[]).</summary>
         public Result Start(params object[] args)
         {
             Result result = SetDefaultValues();
