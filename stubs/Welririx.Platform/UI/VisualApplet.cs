@@ -474,10 +474,10 @@ namespace Welririx.UI.Web
             return CloseWindow(false, false, methodName, args ?? new object[0]);
         }
 
-        /// <summary>Closes every window of the applet without calling the opener back.</summary>
+        /// <summary>Closes every window of the applet and calls the opener back with no values.</summary>
         public Result CloseView()
         {
-            return CloseWindow(true, false, null, new object[0]);
+            return CloseWindow(true, true, null, new object[0]);
         }
 
         /// <summary>Closes every window of the applet; notify calls the opener back with values.</summary>
