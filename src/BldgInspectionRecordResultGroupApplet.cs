@@ -16,14 +16,6 @@ namespace Welririx.CDR.Building
         private const string m_Inspection = "Inspection";
         private const string m_Inspections = "Inspections";
 
-        protected string SessionPopupSource
-        {
-            get
-            {
-                return VContext.InstanceId + "_SOURCE";
-            }
-        }
-
         protected override Result SetDefaultValues()
         {
             Result result = base.SetDefaultValues();
@@ -60,21 +52,8 @@ namespace Welririx.CDR.Building
         {
             IInspectionResult oResult = (IInspectionResult)NewComponent("Welririx.CDR.Building.InspectionResult");
             oResult.Code = Converter.CastToString(GetControlValueContaining("ebInspResult"));
-            VContext.Session[SessionPopupSource] = VContext.SourceID;
-            return CallChildApplet("Welririx.CDR.Building.BldgInspectionResultCodePopupApplet", new EventDelegate(PopupClosed),
+            return CallChildApplet("Welririx.CDR.Building.BldgInspectionResultCodePopupApplet", new EventDelegate(SystemPopupClosed),
                 oResult, CompList.GetByID(m_Inspections));
-        }
-
-        public Result PopupClosed(params object[] info)
-        {
-            GridState gs = info != null && info.Length > 0 ? info[0] as GridState : null;
-            string source = (string)VContext.Session[SessionPopupSource];
-            VContext.Session.Remove(SessionPopupSource);
-            if (gs != null && gs.SelectedKey != null && source != null)
-            {
-                return SetControlValue(source, Converter.CastToString(gs.SelectedKey));
-            }
-            return Result.Success;
         }
 
         /// <summary>

@@ -15,14 +15,6 @@ namespace Welririx.CDR.Building
     {
         private const string m_Inspection = "Inspection";
 
-        protected string SessionPopupSource
-        {
-            get
-            {
-                return VContext.InstanceId + "_SOURCE";
-            }
-        }
-
         protected override Result SetDefaultValues()
         {
             Result result = base.SetDefaultValues();
@@ -42,20 +34,7 @@ namespace Welririx.CDR.Building
             IBuildingApplication oApplication;
             Result result = FindApplication(oInspection, out oApplication);
             int applTypeKey = result.IsSuccess && !result.IsNoDataFound ? oApplication.ApplicationType.ApplicationTypeKey : 1;
-            VContext.Session[SessionPopupSource] = VContext.SourceID;
-            return CallChildApplet("Welririx.CDR.Building.BldgInspectionTypePopupApplet", new EventDelegate(PopupClosed), true, applTypeKey);
-        }
-
-        public Result PopupClosed(params object[] info)
-        {
-            GridState gs = info != null && info.Length > 0 ? info[0] as GridState : null;
-            string source = (string)VContext.Session[SessionPopupSource];
-            VContext.Session.Remove(SessionPopupSource);
-            if (gs != null && gs.SelectedKey != null && source != null)
-            {
-                return SetControlValue(source, Converter.CastToString(gs.SelectedKey));
-            }
-            return Result.Success;
+            return CallChildApplet("Welririx.CDR.Building.BldgInspectionTypePopupApplet", new EventDelegate(SystemPopupClosed), true, applTypeKey);
         }
 
         /// <summary>
