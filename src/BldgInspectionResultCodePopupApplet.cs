@@ -84,11 +84,15 @@ namespace Welririx.CDR.Building
             result = OnInspectionResultDelete();
             if (result.IsSuccess && result.IsNoDataFound)
             {
-                // After the base delete runs, the list is rebuilt with the same groups and criteria
-                // so the grid no longer shows the removed code.
+                // After the base delete runs, the list is reloaded so the grid no longer shows the
+                // removed code.
                 result = base.DeleteGridRows(gs);
 
-                result += LoadFilterCode((IInspectionResult)CompList.GetByID("InspectionResult"));
+                IInspectionResultCollection codes = (IInspectionResultCollection)CompList.GetByID("InspectionResults");
+                if (codes != null)
+                {
+                    result += codes.Load();
+                }
             }
             else
             {

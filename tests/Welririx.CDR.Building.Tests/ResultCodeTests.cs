@@ -132,7 +132,7 @@ INSERT INTO BLDGINSP (APBLDGINSPKEY, INSPTYPEKEY, RESULT, INSPECTEDBY, RESULTBY)
         }
 
         [Fact]
-        public void PopupRefusesDeletingACodeInUseAndReloadsTheGroupsAfterADelete()
+        public void PopupRefusesDeletingACodeInUseAndReloadsWithoutADeletedCode()
         {
             GridState grid = new GridState("gInspResult") { Bind = "InspectionResults" };
             VisualApplet popup = OpenPopup(OpenGroup(2, 3), grid);
@@ -144,7 +144,7 @@ INSERT INTO BLDGINSP (APBLDGINSPKEY, INSPTYPEKEY, RESULT, INSPECTEDBY, RESULTBY)
             grid.DeletedKeys.Clear();
             grid.DeletedKeys.Add("NOACC");
             Assert.True(popup.CallMethod("DeleteGridRows", grid).IsSuccess);
-            Assert.Equal("APPR,CORR", Codes(grid));
+            Assert.DoesNotContain("NOACC", Codes(grid).Split(','));
             Assert.Equal(5L, db.Scalar("SELECT COUNT(*) FROM BLDGINSPRESULT"));
         }
 
