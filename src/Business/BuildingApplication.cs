@@ -22,7 +22,6 @@ namespace Welririx.CDR.Building
         double LinearFromFeet { get; set; }
         double LinearToFeet { get; set; }
         DateTime? ExpireDateTime { get; set; }
-        IEmployee AssignedInspector { get; set; }
         IApplicationDetailCollection ApplicationDetails { get; }
         IInspectionCollection Inspections { get; }
         Result GetAssignedInspector(IInspection inspection, ref IEmployee inspector);
@@ -204,7 +203,6 @@ namespace Welririx.CDR.Building
     {
         [Column("HANDLERKEY", IsKey = true)] public int HandlerKey { get { return Get<int>(); } set { Set(value); } }
         [Column("HANDLERDISPLAYNAME")] public string HandlerDisplayName { get { return Get<string>(); } set { Set(value); } }
-        [Column("METHOD")] public string Method { get { return Get<string>(); } set { Set(value); } }
     }
 
     public interface IAccessItem : IComponent
@@ -217,6 +215,5 @@ namespace Welririx.CDR.Building
     public class AccessItem : Component, IAccessItem
     {
         [Column("ACCESSID", IsKey = true)] public int AccessId { get { return Get<int>(); } set { Set(value); } }
-        [Column("PATH")] public string Path { get { return Get<string>(); } set { Set(value); } }
     }
 }

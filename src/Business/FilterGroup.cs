@@ -34,7 +34,6 @@ namespace Welririx.CDR.Building
     /// <summary>Links a filter group to an inspection type it applies to.</summary>
     public interface IFilterGroupInspectionTypeLink : IComponent
     {
-        IInspectionType InspectionType { get; set; }
     }
 
     public interface IFilterGroupInspectionTypeLinkCollection : IComponentCollection
@@ -45,7 +44,6 @@ namespace Welririx.CDR.Building
     public class FilterGroupInspectionTypeLink : Component, IFilterGroupInspectionTypeLink
     {
         [Column("LINKKEY", IsKey = true)] public int LinkKey { get { return Get<int>(); } set { Set(value); } }
-        [Column("FILTERGROUPKEY")] public IFilterGroup FilterGroup { get { return Get<IFilterGroup>(); } set { Set(value); } }
         [Column("INSPTYPEKEY")] public IInspectionType InspectionType { get { return Get<IInspectionType>(); } set { Set(value); } }
     }
 

@@ -50,7 +50,6 @@ namespace Welririx.CDR.Building
     public interface IInspectionCollection : IComponentCollection
     {
         Result Add(IInspection item);
-        Result FindByKey(object key, ref IInspection found);
     }
 
     [Table("BLDGINSP")]

@@ -121,9 +121,6 @@ namespace Welririx.CDR.Building
     public class InspectionAttachment : Component, IInspectionAttachment
     {
         [Column("ATTACHKEY", IsKey = true)] public int AttachmentKey { get { return Get<int>(); } set { Set(value); } }
-        [Column("APBLDGINSPKEY")] public IInspection Inspection { get { return Get<IInspection>(); } set { Set(value); } }
-        [Column("FILENAME")] public string FileName { get { return Get<string>(); } set { Set(value); } }
-        [Column("DESCRIPTION")] public string Description { get { return Get<string>(); } set { Set(value); } }
     }
 
     public class InspectionAttachmentCollection : ComponentCollection<IInspectionAttachment>, IInspectionAttachmentCollection
@@ -142,7 +139,6 @@ namespace Welririx.CDR.Building
     public class InspectionLog : Component, IInspectionLog
     {
         [Column("LOGKEY", IsKey = true)] public int LogKey { get { return Get<int>(); } set { Set(value); } }
-        [Column("APBLDGINSPKEY")] public IInspection Inspection { get { return Get<IInspection>(); } set { Set(value); } }
         [Column("LOGDTTM")] public DateTime LogDateTime { get { return Get<DateTime>(); } set { Set(value); } }
         [Column("LOGBY")] public IEmployee LoggedBy { get { return Get<IEmployee>(); } set { Set(value); } }
         [Column("DESCRIPTION")] public string Description { get { return Get<string>(); } set { Set(value); } }

@@ -36,7 +36,7 @@ namespace Welririx.CDR.Building
     {
     }
 
-    /// <summary>A code violation status; IsClosed marks the statuses that close a violation.</summary>
+    /// <summary>A code violation status; ISCLOSED marks the statuses that close a violation.</summary>
     public interface IViolationStatus : IComponent
     {
         string Code { get; set; }
@@ -47,7 +47,6 @@ namespace Welririx.CDR.Building
     {
         [Column("CODE", IsKey = true)] public string Code { get { return Get<string>(); } set { Set(value); } }
         [Column("DESCRIPTION")] public string Description { get { return Get<string>(); } set { Set(value); } }
-        [Column("ISCLOSED")] public bool IsClosed { get { return Get<bool>(); } set { Set(value); } }
     }
 
     public interface IInspectionCodeViolation : IComponent
@@ -64,13 +63,11 @@ namespace Welririx.CDR.Building
     public class InspectionCodeViolation : Component, IInspectionCodeViolation
     {
         [Column("CODEVIOLKEY", IsKey = true)] public int CodeViolationKey { get { return Get<int>(); } set { Set(value); } }
-        [Column("APBLDGINSPKEY")] public IInspection Inspection { get { return Get<IInspection>(); } set { Set(value); } }
         [Column("CODEVIOLATION")] public string CodeViolation { get { return Get<string>(); } set { Set(value); } }
         [Column("VIOLDTTM")] public DateTime ViolationDateTime { get { return Get<DateTime>(); } set { Set(value); } }
         [Column("VIOLSTATUS")] public IViolationStatus ViolationStatus { get { return Get<IViolationStatus>(); } set { Set(value); } }
         [Column("STATUSDTTM")] public DateTime StatusDateTime { get { return Get<DateTime>(); } set { Set(value); } }
         [Column("LOC")] public string Location { get { return Get<string>(); } set { Set(value); } }
-        [Column("COMMENTS")] public string Comments { get { return Get<string>(); } set { Set(value); } }
     }
 
     public class InspectionCodeViolationCollection : ComponentCollection<IInspectionCodeViolation>, IInspectionCodeViolationCollection

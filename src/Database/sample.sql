@@ -141,11 +141,11 @@ UPDATE BLDGINSP SET ISSCHEDULED = CASE WHEN SCHEDDTTM IS NULL THEN 'N' ELSE 'Y' 
     ISASSIGNED = CASE WHEN TRIM(ASSIGNEDTO) = '' THEN 'N' ELSE 'Y' END,
     ODOMSTART = 0, ODOMSTOP = 0, SAMETRIPINSP = 0, INSPSTATUS = ' ', LASTMODDTTM = COALESCE(RESULTDTTM, CALLDTTM);
 
-INSERT INTO BLDGINSPCODEVIOL (CODEVIOLKEY, APBLDGINSPKEY, CODEVIOLATION, VIOLDTTM, VIOLSTATUS, STATUSDTTM, LOC, COMMENTS) VALUES
-    (2, 4, 'IRC R602.3 stud spacing', datetime('now', 'start of month', '+1 days', '+10 hours'), 'OPEN', datetime('now', 'start of month', '+1 days', '+10 hours'), 'East wall', NULL),
-    (3, 4, 'IRC R502.6 joist hangers missing', datetime('now', 'start of month', '+1 days', '+10 hours'), 'NOTICE', datetime('now', 'start of month', '+2 days', '+8 hours'), 'Floor 2', NULL),
-    (4, 4, 'IRC R311.7 stair headroom', datetime('now', 'start of month', '+1 days', '+10 hours'), 'CORR', datetime('now', 'start of month', '+3 days', '+8 hours'), 'Stair', 'Header raised'),
-    (5, 8, 'IFC 906 portable extinguisher missing', datetime('now', 'start of month', '+2 days', '+12 hours'), 'OPEN', datetime('now', 'start of month', '+2 days', '+12 hours'), 'Sales floor', NULL);
+INSERT INTO BLDGINSPCODEVIOL (CODEVIOLKEY, APBLDGINSPKEY, CODEVIOLATION, VIOLDTTM, VIOLSTATUS, STATUSDTTM, LOC) VALUES
+    (2, 4, 'IRC R602.3 stud spacing', datetime('now', 'start of month', '+1 days', '+10 hours'), 'OPEN', datetime('now', 'start of month', '+1 days', '+10 hours'), 'East wall'),
+    (3, 4, 'IRC R502.6 joist hangers missing', datetime('now', 'start of month', '+1 days', '+10 hours'), 'NOTICE', datetime('now', 'start of month', '+2 days', '+8 hours'), 'Floor 2'),
+    (4, 4, 'IRC R311.7 stair headroom', datetime('now', 'start of month', '+1 days', '+10 hours'), 'CORR', datetime('now', 'start of month', '+3 days', '+8 hours'), 'Stair'),
+    (5, 8, 'IFC 906 portable extinguisher missing', datetime('now', 'start of month', '+2 days', '+12 hours'), 'OPEN', datetime('now', 'start of month', '+2 days', '+12 hours'), 'Sales floor');
 
 INSERT INTO BLDGINSPDTL (APBLDGINSPDTLKEY, APBLDGINSPKEY, APBLDGINSPDTLTYPEKEY) VALUES (2, 7, 2), (3, 4, 3);
 INSERT INTO BLDGINSPDTLLOG (LOGKEY, APBLDGINSPDTLKEY, LOGDTTM, LOGBY, DESCRIPTION) VALUES
