@@ -4,6 +4,7 @@ using Welririx.Core.AccessControl;
 using Welririx.Core.Attributes;
 using Welririx.Core.Business;
 using Welririx.Core.Data;
+using Welririx.CDR.Building;
 
 namespace Welririx.CDR
 {
@@ -62,6 +63,20 @@ namespace Welririx.CDR
                 : "SELECT COUNT(*) FROM BLDGINSPRESULT r JOIN BLDGINSPRESULTGROUPLINK l ON l.RESULT = r.CODE" +
                   " WHERE r.CODE = @p0" + effective + " AND l.FILTERGROUPKEY IN (SELECT g.FILTERGROUPKEY" + groups + ")";
             return Count(provider, sql, args) > 0;
+        }
+
+        /// <summary>Runs the handler with (application, inspection); false refuses.</summary>
+        internal static Result CheckHandler(IFormula handler, UserInfo user, IInspection inspection, int errorCode, string refusal)
+        {
+            Result result = Result.Success;
+            if (handler.HandlerKey > 1)
+            {
+                object value;
+                result = ServerApplication.InvokeSpecificEvent(handler.HandlerKey, user, out value, inspection.BuildingApplication, inspection);
+                if (result.IsSuccess && value is bool && !(bool)value)
+                    result = new Result(errorCode, ResultSeverity.Error, refusal);
+            }
+            return result;
         }
 
         internal static bool IsBlank(string value)

@@ -111,16 +111,7 @@ namespace Welririx.CDR.Building
         /// </summary>
         public Result CheckScheduleCondition()
         {
-            Result result = Result.Success;
-            int handlerKey = InspectionType.ScheduleConditionFormula.HandlerKey;
-            if (handlerKey > 1)
-            {
-                object value;
-                result = ServerApplication.InvokeSpecificEvent(handlerKey, UserInfo, out value, BuildingApplication, this);
-                if (result.IsSuccess && value is bool && !(bool)value)
-                    result = new Result(2944992, ResultSeverity.Error, InspectionType.Code + " cannot be scheduled.");
-            }
-            return result;
+            return CDRUtils.CheckHandler(InspectionType.ScheduleConditionFormula, UserInfo, this, 2944992, InspectionType.Code + " cannot be scheduled.");
         }
 
         public int GetOpenCodeViolationCount()

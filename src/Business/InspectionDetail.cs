@@ -33,15 +33,8 @@ namespace Welririx.CDR.Building
         /// </summary>
         public Result AddInspectionDetail()
         {
-            Result result = Result.Success;
-            int handlerKey = InspectionDetailType.AddOnConditionFormula.HandlerKey;
-            if (handlerKey > 1)
-            {
-                object value;
-                result = ServerApplication.InvokeSpecificEvent(handlerKey, UserInfo, out value, Inspection.BuildingApplication, Inspection);
-                if (result.IsSuccess && value is bool && !(bool)value)
-                    result = new Result(2944994, ResultSeverity.Error, InspectionDetailType.Description + " cannot be added to this inspection.");
-            }
+            Result result = CDRUtils.CheckHandler(InspectionDetailType.AddOnConditionFormula, UserInfo, Inspection,
+                2944994, InspectionDetailType.Description + " cannot be added to this inspection.");
             if (result.IsSuccess)
             {
                 InspectionDetailKey = 0;
