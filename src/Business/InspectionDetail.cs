@@ -80,14 +80,19 @@ namespace Welririx.CDR.Building
         int InspectionDetail { get; set; }
     }
 
-    [Table("BLDGINSPDTLLOG")]
-    public class InspectionDetailLog : Component, IInspectionDetailLog
+    /// <summary>The columns of both log tables (BLDGINSPDTLLOG, BLDGINSPLOG).</summary>
+    public abstract class LogEntry : Component
     {
         [Column("LOGKEY", IsKey = true)] public int LogKey { get { return Get<int>(); } set { Set(value); } }
-        [Column("APBLDGINSPDTLKEY")] public IInspectionDetail InspectionDetail { get { return Get<IInspectionDetail>(); } set { Set(value); } }
         [Column("LOGDTTM")] public DateTime LogDateTime { get { return Get<DateTime>(); } set { Set(value); } }
         [Column("LOGBY")] public IEmployee LoggedBy { get { return Get<IEmployee>(); } set { Set(value); } }
         [Column("DESCRIPTION")] public string Description { get { return Get<string>(); } set { Set(value); } }
+    }
+
+    [Table("BLDGINSPDTLLOG")]
+    public class InspectionDetailLog : LogEntry, IInspectionDetailLog
+    {
+        [Column("APBLDGINSPDTLKEY")] public IInspectionDetail InspectionDetail { get { return Get<IInspectionDetail>(); } set { Set(value); } }
     }
 
     public class InspectionDetailLogCollection : ComponentCollection<IInspectionDetailLog>, IInspectionDetailLogCollection
@@ -129,12 +134,8 @@ namespace Welririx.CDR.Building
     }
 
     [Table("BLDGINSPLOG")]
-    public class InspectionLog : Component, IInspectionLog
+    public class InspectionLog : LogEntry, IInspectionLog
     {
-        [Column("LOGKEY", IsKey = true)] public int LogKey { get { return Get<int>(); } set { Set(value); } }
-        [Column("LOGDTTM")] public DateTime LogDateTime { get { return Get<DateTime>(); } set { Set(value); } }
-        [Column("LOGBY")] public IEmployee LoggedBy { get { return Get<IEmployee>(); } set { Set(value); } }
-        [Column("DESCRIPTION")] public string Description { get { return Get<string>(); } set { Set(value); } }
     }
 
     public class InspectionLogCollection : ComponentCollection<IInspectionLog>, IInspectionLogCollection
