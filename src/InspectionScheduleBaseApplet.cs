@@ -2,7 +2,6 @@ namespace Welririx.CDR
 {
     using System;
     using System.Collections;
-    using System.Reflection;
     using Welririx.Core;
     using Welririx.Core.Business;
     using Welririx.UI.Web;
@@ -129,26 +128,12 @@ namespace Welririx.CDR
 
         private static object GetProperty(object target, string name)
         {
-            return FindProperty(target, name).GetValue(target, null);
+            return target.GetType().GetProperty(name).GetValue(target, null);
         }
 
         private static void SetProperty(object target, string name, object value)
         {
-            FindProperty(target, name).SetValue(target, value, null);
-        }
-
-        /// <summary>
-        /// Looks the property up on the class and on its interfaces, since the business classes
-        /// may implement a member explicitly.
-        /// </summary>
-        private static PropertyInfo FindProperty(object target, string name)
-        {
-            PropertyInfo property = target.GetType().GetProperty(name);
-            foreach (Type type in target.GetType().GetInterfaces())
-            {
-                property = property ?? type.GetProperty(name);
-            }
-            return property;
+            target.GetType().GetProperty(name).SetValue(target, value, null);
         }
     }
 }
