@@ -62,8 +62,6 @@ namespace Welririx.Core.Business
 
         protected Provider Provider { get { return GetProvider(); } }
 
-        protected string TableName { get { return Map.Table; } }
-
         public bool IsLoaded
         {
             get

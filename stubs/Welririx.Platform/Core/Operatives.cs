@@ -84,12 +84,7 @@ namespace Welririx.Core.Data
     {
         public IDOperative(string product, string tableName)
         {
-            Product = product;
-            TableName = tableName;
         }
-
-        public string Product { get; private set; }
-        public string TableName { get; private set; }
     }
 
     /// <summary>SQL text used as given in the WHERE clause.</summary>

@@ -76,13 +76,9 @@ namespace Welririx.UI.Web
         public BusObjPageItem(string page, string componentNamespace, string componentId)
         {
             PageName = page;
-            ComponentNamespace = componentNamespace;
-            ComponentId = componentId;
         }
 
         public string PageName { get; private set; }
-        public string ComponentNamespace { get; private set; }
-        public string ComponentId { get; private set; }
     }
 
     public class BusObjPageCollection : List<BusObjPageItem>
@@ -111,12 +107,10 @@ namespace Welririx.UI.Web
 
         public CmdSetInternalButtonDisabled(string navBarId, string buttonId, bool disabled)
         {
-            NavBarId = navBarId;
             Target = buttonId;
             Disabled = disabled;
         }
 
-        public string NavBarId { get; private set; }
         public bool Disabled { get; private set; }
     }
 
@@ -124,12 +118,10 @@ namespace Welririx.UI.Web
     {
         public CmdShowTab(string tabPaneId, string tabPageId, bool visible)
         {
-            TabPaneId = tabPaneId;
             Target = tabPageId;
             Visible = visible;
         }
 
-        public string TabPaneId { get; private set; }
         public bool Visible { get; private set; }
     }
 
@@ -138,10 +130,7 @@ namespace Welririx.UI.Web
         public CmdSetCurrentTab(string tabPaneId, string tabPageId)
         {
             Target = tabPaneId;
-            TabPageId = tabPageId;
         }
-
-        public string TabPageId { get; private set; }
     }
 
     public class CmdSetControlAttribute : ClientCommand
@@ -163,10 +152,8 @@ namespace Welririx.UI.Web
         public CmdInvokeMethod(string controlId, string clientMethod)
         {
             Target = controlId;
-            ClientMethod = clientMethod;
         }
 
-        public string ClientMethod { get; private set; }
         public override bool OneShot { get { return true; } }
     }
 
@@ -179,12 +166,10 @@ namespace Welririx.UI.Web
     {
         public CmdSetActionButtonCommandsVisibility(string buttonId, bool buttonVisible, string menuCommandId, bool visible)
         {
-            ButtonId = buttonId;
             Target = menuCommandId;
             Visible = visible;
         }
 
-        public string ButtonId { get; private set; }
         public bool Visible { get; private set; }
     }
 
@@ -266,20 +251,16 @@ namespace Welririx.Core.Calendar
         {
             Key = key;
             Start = start;
-            End = end;
             Text = text;
             EmployeeId = employeeId;
             Description = description;
-            Tag = tag;
         }
 
         public string Key { get; private set; }
         public DateTime Start { get; private set; }
-        public DateTime End { get; private set; }
         public string Text { get; private set; }
         public string EmployeeId { get; private set; }
         public string Description { get; private set; }
-        public object Tag { get; private set; }
         public bool CanReschedule { get; set; }
     }
 

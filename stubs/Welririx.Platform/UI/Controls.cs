@@ -152,8 +152,6 @@ namespace Welririx.UI.Web.Controls
     [ParseChildren(false)]
     public class TabPane : System.Web.UI.WebControls.Panel
     {
-        public string CurrentTab { get; set; }
-
         protected override void AddParsedSubObject(object obj)
         {
             if (obj is TabPage)

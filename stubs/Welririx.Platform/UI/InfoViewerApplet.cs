@@ -19,12 +19,10 @@ namespace Welririx.UI.Web
         public ArrayList InfoKeys { get; set; }
 
         public object InfoKey { get; private set; }
-        public string InfoComponentName { get; private set; }
 
         public virtual Result InitInfoViewer(object key, string componentName)
         {
             InfoKey = key;
-            InfoComponentName = componentName;
             return Result.Success;
         }
 

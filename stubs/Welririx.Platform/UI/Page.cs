@@ -537,7 +537,6 @@ namespace Welririx.UI.Web.Controls
                 System.Web.UI.Control target = string.IsNullOrEmpty(command.Target) ? null : WebPageHelper.FindById(this, command.Target);
                 CmdSetInternalButtonDisabled disable = command as CmdSetInternalButtonDisabled;
                 CmdShowTab showTab = command as CmdShowTab;
-                CmdSetCurrentTab currentTab = command as CmdSetCurrentTab;
                 CmdSetControlAttribute attribute = command as CmdSetControlAttribute;
                 CmdSetActionButtonCommandsVisibility visibility = command as CmdSetActionButtonCommandsVisibility;
                 if (disable != null && target is System.Web.UI.WebControls.WebControl)
@@ -547,10 +546,6 @@ namespace Welririx.UI.Web.Controls
                 else if (showTab != null && target != null)
                 {
                     target.Visible = showTab.Visible;
-                }
-                else if (currentTab != null && target is TabPane)
-                {
-                    ((TabPane)target).CurrentTab = currentTab.TabPageId;
                 }
                 else if (visibility != null && target != null)
                 {
