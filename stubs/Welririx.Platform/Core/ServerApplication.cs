@@ -233,7 +233,7 @@ namespace Welririx.Core
                 string name = methodName.Substring(dot + 1);
                 MethodInfo target = type.GetMethods(BindingFlags.Static | BindingFlags.Public | BindingFlags.NonPublic)
                     .Where(m => m.Name == name && m.GetParameters().Length == args.Length)
-                    .FirstOrDefault(m => Accepts(m, args));
+                    .FirstOrDefault(m => Welririx.UI.Web.MethodBinder.Fits(m.GetParameters(), args, args.Length, out int exact));
                 if (target == null)
                 {
                     return Result.Error("Handler " + handlerKey + ": no static method " + methodName + " taking " + args.Length + " arguments.");
@@ -249,20 +249,6 @@ namespace Welririx.Core
                 result = Result.Error("Handler " + handlerKey + " failed", ex);
             }
             return result;
-        }
-
-        private static bool Accepts(MethodInfo method, object[] args)
-        {
-            ParameterInfo[] parameters = method.GetParameters();
-            for (int i = 0; i < parameters.Length; i++)
-            {
-                Type type = parameters[i].ParameterType;
-                if (args[i] == null ? (type.IsValueType && Nullable.GetUnderlyingType(type) == null) : !type.IsInstanceOfType(args[i]))
-                {
-                    return false;
-                }
-            }
-            return true;
         }
 
         public static SchemaLoader GetSchemaLoader(Provider provider)

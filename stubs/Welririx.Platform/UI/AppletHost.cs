@@ -69,11 +69,9 @@ namespace Welririx.UI.Web
         {
             Page = page;
             AppletID = appletId;
-            Moniker = moniker;
         }
 
         public string AppletID { get; private set; }
-        public string Moniker { get; private set; }
     }
 
     /// <summary>
@@ -212,14 +210,15 @@ namespace Welririx.UI.Web
     /// <summary>Stands for an applet of another product: its page names the applet and its arguments.</summary>
     public class PlaceholderApplet : VisualApplet
     {
+        private readonly string m_moniker;
+
         public PlaceholderApplet(string moniker)
         {
-            PlaceholderMoniker = moniker;
+            m_moniker = moniker;
             Arguments = new object[0];
         }
 
-        public string PlaceholderMoniker { get; private set; }
-        public override string Moniker { get { return PlaceholderMoniker; } }
+        public override string Moniker { get { return m_moniker; } }
         public object[] Arguments { get; private set; }
 
         public override Result InitView()

@@ -82,7 +82,7 @@ namespace Welririx.UI.Web
             }
         }
 
-        private static bool Fits(ParameterInfo[] ps, object[] args, int count, out int exact)
+        internal static bool Fits(ParameterInfo[] ps, object[] args, int count, out int exact)
         {
             exact = 0;
             for (int i = 0; i < count; i++)

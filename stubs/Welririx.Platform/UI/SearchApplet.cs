@@ -48,7 +48,7 @@ namespace Welririx.Search
         {
             SearchControl = ascxPath;
             InitWheres = wheres;
-            return modal ? OpenModalWindow(SearchPageUrl, 800, 600, DefaultTitle) : OpenWindow(SearchPageUrl, 800, 600, DefaultTitle);
+            return modal ? OpenModalWindow(SearchPageUrl, 800, 600, DefaultTitle) : OpenWindow(SearchPageUrl, 800, 600);
         }
 
         /// <summary>Search button.</summary>

@@ -102,7 +102,7 @@ namespace Welririx.UI.Web.Site
             if (applet != null && litApplet != null)
             {
                 HeaderTitle = "Applet of another product";
-                litApplet.Text = "<p>Applet: <b>" + Html.E(applet.PlaceholderMoniker) + "</b></p><p>Arguments: "
+                litApplet.Text = "<p>Applet: <b>" + Html.E(applet.Moniker) + "</b></p><p>Arguments: "
                     + Html.E(string.Join(", ", applet.Arguments.Select(FormatArg))) + "</p>";
             }
             base.OnPreRender(e);
@@ -126,7 +126,6 @@ namespace Welririx.UI.Web.Site
     public class CalendarPage : Controls.Page
     {
         protected System.Web.UI.WebControls.Literal litCalendar;
-        private DetailCalendarItemCollection m_moved;
 
         protected override void OnInit(EventArgs e)
         {
@@ -174,8 +173,7 @@ namespace Welririx.UI.Web.Site
                     CurrentApplet.OpenMessageBox("Invalid date or time.");
                     return;
                 }
-                m_moved = new DetailCalendarItemCollection(start.Date, start.Date);
-                Result result = RunSafely(CurrentApplet, () => calendar.OnRescheduleItem(Request.Form["movekey"], Request.Form["moveemp"], start, m_moved));
+                Result result = RunSafely(CurrentApplet, () => calendar.OnRescheduleItem(Request.Form["movekey"], Request.Form["moveemp"], start, new DetailCalendarItemCollection(start.Date, start.Date)));
                 if (result.IsSuccess)
                 {
                     CurrentApplet.OpenMessageBox("Inspection " + Request.Form["movekey"] + " moved to " + start.ToString("yyyy-MM-dd HH:mm") + ".");

@@ -374,7 +374,7 @@ namespace Welririx.UI.Web
             {
                 return controlId;
             }
-            return VContext.ControlValues.Keys.Cast<object>().Select(k => k.ToString()).FirstOrDefault(k => k.EndsWith("_" + controlId));
+            return KeyEndingWith(controlId);
         }
 
         public Control FindControl(string id)
@@ -422,6 +422,11 @@ namespace Welririx.UI.Web
             {
                 return decorated;
             }
+            return KeyEndingWith(controlId);
+        }
+
+        private string KeyEndingWith(string controlId)
+        {
             return VContext.ControlValues.Keys.Cast<object>().Select(k => k.ToString()).FirstOrDefault(k => k.EndsWith("_" + controlId));
         }
 
@@ -442,11 +447,6 @@ namespace Welririx.UI.Web
         public Result OpenWindow(string url, int width, int height)
         {
             return PushWindow(url, DefaultTitle, false);
-        }
-
-        public Result OpenWindow(string url, int width, int height, string title)
-        {
-            return PushWindow(url, title, false);
         }
 
         public Result OpenModalWindow(string url, int width, int height, string title)
