@@ -4,7 +4,7 @@ using System.Globalization;
 
 namespace Welririx.Core
 {
-    public enum ResultSeverity { Success, Information, Warning, Error, Critical }
+    public enum ResultSeverity { Success, Warning, Error, Critical }
 
     /// <summary>Outcome of an operation; combining keeps the worst severity.</summary>
     public class Result
@@ -18,7 +18,6 @@ namespace Welririx.Core
 
         public Result(long code, ResultSeverity sev, string msg, Exception ex) : this(code, sev, msg)
         {
-            Exception = ex;
             if (ex != null && Description.IndexOf(ex.Message, StringComparison.Ordinal) < 0)
             {
                 Description = Description.Length == 0 ? ex.Message : Description + ": " + ex.Message;
@@ -49,7 +48,6 @@ namespace Welririx.Core
         public long Code { get; private set; }
         public ResultSeverity Severity { get; private set; }
         public string Description { get; private set; }
-        public Exception Exception { get; private set; }
         public bool IsNoDataFound { get; internal set; }
         public bool IsSuccess { get { return Severity < ResultSeverity.Error; } }
 
@@ -64,10 +62,6 @@ namespace Welririx.Core
             {
                 Severity = other.Severity;
                 Code = other.Code;
-                if (other.Exception != null)
-                {
-                    Exception = other.Exception;
-                }
             }
             if (other.IsNoDataFound)
             {

@@ -17,10 +17,7 @@ namespace Welririx.Core.Data
 
         public SqlBuilder(Provider provider)
         {
-            Provider = provider ?? Provider.Default;
         }
-
-        public Provider Provider { get; private set; }
 
         public int MaxRecords { get; set; }
 
@@ -92,10 +89,7 @@ namespace Welririx.Core.Data
     {
         public SchemaLoader(Provider provider)
         {
-            Provider = provider ?? Provider.Default;
         }
-
-        public Provider Provider { get; private set; }
 
         /// <summary>Starts a new schema whose root is the component of commonId.</summary>
         public Result GenerateSchemaByCommonID(string product, string commonId, ref CDBSchema schema)
@@ -129,15 +123,12 @@ namespace Welririx.Core.Data
     {
         private CDBSchema m_schema;
 
-        public Provider Provider { get; private set; }
-
         /// <summary>Row cap (0 = none).</summary>
         public int MaxRecords { get; set; }
 
         public Result Init(CDBSchema schema, Provider provider)
         {
             m_schema = schema;
-            Provider = provider ?? Provider.Default;
             return Result.Success;
         }
 
@@ -188,11 +179,6 @@ namespace Welririx.Core.Data.Paging
         internal void SetCommonId(string column, string commonId)
         {
             m_commonIds[column] = commonId;
-            DataColumn dataColumn = Columns[column];
-            if (dataColumn != null)
-            {
-                dataColumn.ExtendedProperties["CommonID"] = commonId;
-            }
         }
     }
 }

@@ -75,13 +75,10 @@ namespace Welririx.UI.Web.Controls
             return AddData(table, false);
         }
 
-        /// <summary>Replaces the rows with the table's (append adds them); selections of vanished rows are dropped.</summary>
+        /// <summary>Replaces the rows with the table's (every caller passes append false); selections of vanished rows are dropped.</summary>
         public Result AddData(DataTablePager table, bool append)
         {
-            if (!append)
-            {
-                m_rows.Clear();
-            }
+            m_rows.Clear();
             if (table != null)
             {
                 foreach (DataRow dataRow in table.Rows)

@@ -581,14 +581,6 @@ namespace Welririx.UI.Web.Controls
             {
                 ((EditBox)target).Required = flag;
             }
-            else if (attribute == "CanDelete" && target is Grid)
-            {
-                ((Grid)target).State.CanDelete = flag;
-            }
-            else if (attribute == "CanAdd" && target is Grid)
-            {
-                ((Grid)target).State.CanAdd = flag;
-            }
         }
 
         private void InsertTop(string html)
