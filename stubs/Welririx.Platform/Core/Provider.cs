@@ -9,7 +9,6 @@ namespace Welririx.Core.Data
     public class Provider
     {
         private static readonly Provider s_default = new Provider();
-        private static readonly bool s_trace = !string.IsNullOrEmpty(Environment.GetEnvironmentVariable("WELRIRIX_SQL_TRACE"));
 
         public static Provider Default { get { return s_default; } }
 
@@ -35,11 +34,6 @@ namespace Welririx.Core.Data
         {
             SqliteCommand command = connection.CreateCommand();
             command.CommandText = sql;
-            if (s_trace)
-            {
-                // WELRIRIX_SQL_TRACE=1 prints every statement and its parameters to stderr.
-                Console.Error.WriteLine("SQL: " + sql + (parameters == null || parameters.Count == 0 ? "" : "  [" + string.Join(", ", parameters) + "]"));
-            }
             if (parameters != null)
             {
                 for (int i = 0; i < parameters.Count; i++)
