@@ -18,7 +18,7 @@ namespace Welririx.Core
 
         private static string s_databasePath;
 
-        /// <summary>The SQLite file (the site sets it from appSetting Welririx.Database; tests set it). When unset, read from that appSetting ("~/" mapped in a web site).</summary>
+        /// <summary>The SQLite file (tests set it). When unset, read from appSetting Welririx.Database (in a web site "~/" is mapped and ~/App_Data/building.db is the default).</summary>
         public static string DatabasePath
         {
             get
@@ -26,9 +26,13 @@ namespace Welririx.Core
                 if (s_databasePath == null)
                 {
                     string configured = System.Configuration.ConfigurationManager.AppSettings["Welririx.Database"];
-                    if (!string.IsNullOrEmpty(configured) && configured.StartsWith("~", StringComparison.Ordinal) && System.Web.Hosting.HostingEnvironment.IsHosted)
+                    if (System.Web.Hosting.HostingEnvironment.IsHosted)
                     {
-                        configured = System.Web.Hosting.HostingEnvironment.MapPath(configured);
+                        configured = configured ?? "~/App_Data/building.db";
+                        if (configured.StartsWith("~", StringComparison.Ordinal))
+                        {
+                            configured = System.Web.Hosting.HostingEnvironment.MapPath(configured);
+                        }
                     }
                     return configured;
                 }

@@ -1,7 +1,6 @@
 // Stand-in for the Welririx platform (not the real product): the view page base and its request flow.
 using System;
 using System.Collections.Generic;
-using System.Configuration;
 using System.Linq;
 using System.Text;
 using System.Web;
@@ -36,7 +35,6 @@ namespace Welririx.UI.Web.Controls
         protected override void OnInit(EventArgs e)
         {
             base.OnInit(e);
-            ConfigureDatabase();
             CurrentApplet = Host.Find(Request.QueryString["aid"]);
             if (CurrentApplet == null)
             {
@@ -44,7 +42,7 @@ namespace Welririx.UI.Web.Controls
                 {
                     VisualApplet applet = Host.Create(Applet);
                     Host.NextUrl = null;
-                    Result result = RunSafely(applet, () => applet.Start());
+                    RunSafely(applet, () => applet.Start());
                     if (applet.Windows.Count == 0)
                     {
                         applet.Windows.Add(new AppletWindow { Url = Request.AppRelativeCurrentExecutionFilePath, Title = HeaderTitle });
@@ -212,15 +210,6 @@ namespace Welririx.UI.Web.Controls
         {
             string a = url.Split('?')[0];
             return string.Equals(a, path, StringComparison.OrdinalIgnoreCase);
-        }
-
-        private void ConfigureDatabase()
-        {
-            if (string.IsNullOrEmpty(ServerApplication.DatabasePath))
-            {
-                string path = ConfigurationManager.AppSettings["Welririx.Database"] ?? "~/App_Data/building.db";
-                ServerApplication.DatabasePath = path.StartsWith("~") ? Server.MapPath(path) : path;
-            }
         }
 
         private void RestoreContents()
