@@ -1,6 +1,7 @@
 // Stand-in for the Welririx platform (not the real product): signed-in user and access rights.
 using System;
 using System.Collections.Generic;
+using System.Linq;
 using Welririx.Core.Business;
 using Welririx.Core.Data;
 using Welririx.Resources;
@@ -112,21 +113,7 @@ namespace Welririx.Core.AccessControl
 
         private List<string> GrantedPaths()
         {
-            List<string> paths = new List<string>();
-            using (Mono.Data.Sqlite.SqliteConnection connection = GetProvider().Open())
-            using (Mono.Data.Sqlite.SqliteCommand command = connection.CreateCommand())
-            {
-                command.CommandText = "SELECT PATH FROM USERACCESS WHERE EMPLOYEEID = @p0";
-                command.Parameters.Add(new Mono.Data.Sqlite.SqliteParameter("@p0", Employee.EmployeeID));
-                using (Mono.Data.Sqlite.SqliteDataReader reader = command.ExecuteReader())
-                {
-                    while (reader.Read())
-                    {
-                        paths.Add(Normalize(reader.IsDBNull(0) ? "" : reader.GetValue(0).ToString()));
-                    }
-                }
-            }
-            return paths;
+            return GetProvider().Read("SELECT PATH FROM USERACCESS WHERE EMPLOYEEID = @p0", new object[] { Employee.EmployeeID }).Select(row => Normalize(Convert.ToString(row[0]))).ToList();
         }
 
         private static string Normalize(string path)

@@ -306,7 +306,7 @@ namespace Welririx.Core.Business
             {
                 ComponentMap map = Map;
                 string sql = "SELECT " + SelectList(map.Table) + " FROM " + map.Table + " WHERE " + map.Table + "." + map.Key.Column + " = @p0";
-                List<object[]> rows = Query(sql, ColumnValue(map.Key));
+                List<object[]> rows = Provider.Read(sql, new object[] { ColumnValue(map.Key) });
                 m_loadedKey = PrimaryKey;
                 if (rows.Count == 0)
                 {
@@ -504,28 +504,7 @@ namespace Welririx.Core.Business
 
         private int Execute(string sql, List<object> parameters)
         {
-            using (Mono.Data.Sqlite.SqliteConnection connection = Provider.Open())
-            using (Mono.Data.Sqlite.SqliteCommand command = Provider.Command(connection, sql, parameters))
-            {
-                return command.ExecuteNonQuery();
-            }
-        }
-
-        private List<object[]> Query(string sql, params object[] parameters)
-        {
-            List<object[]> rows = new List<object[]>();
-            using (Mono.Data.Sqlite.SqliteConnection connection = Provider.Open())
-            using (Mono.Data.Sqlite.SqliteCommand command = Provider.Command(connection, sql, parameters))
-            using (Mono.Data.Sqlite.SqliteDataReader reader = command.ExecuteReader())
-            {
-                while (reader.Read())
-                {
-                    object[] row = new object[reader.FieldCount];
-                    reader.GetValues(row);
-                    rows.Add(row);
-                }
-            }
-            return rows;
+            return Provider.ExecuteNonQuery(sql, parameters.ToArray());
         }
     }
 

@@ -53,6 +53,24 @@ namespace Welririx.Core.Data
             }
         }
 
+        /// <summary>The rows of a select; parameters are used as given.</summary>
+        internal List<object[]> Read(string sql, IList<object> parameters)
+        {
+            List<object[]> rows = new List<object[]>();
+            using (SqliteConnection connection = Open())
+            using (SqliteCommand command = Command(connection, sql, parameters))
+            using (SqliteDataReader reader = command.ExecuteReader())
+            {
+                while (reader.Read())
+                {
+                    object[] row = new object[reader.FieldCount];
+                    reader.GetValues(row);
+                    rows.Add(row);
+                }
+            }
+            return rows;
+        }
+
         public object ExecuteScalar(string sql, params object[] parameters)
         {
             using (SqliteConnection connection = Open())

@@ -6,7 +6,6 @@ using System.Data;
 using System.Globalization;
 using System.Linq;
 using System.Text;
-using Mono.Data.Sqlite;
 using Welririx.Core.Data.Paging;
 
 namespace Welririx.Core.Data
@@ -315,19 +314,7 @@ namespace Welririx.Core.Data
 
         public List<object[]> Read(string sql)
         {
-            List<object[]> rows = new List<object[]>();
-            using (SqliteConnection connection = Provider.Default.Open())
-            using (SqliteCommand command = Provider.Command(connection, sql, Parameters))
-            using (SqliteDataReader reader = command.ExecuteReader())
-            {
-                while (reader.Read())
-                {
-                    object[] row = new object[reader.FieldCount];
-                    reader.GetValues(row);
-                    rows.Add(row);
-                }
-            }
-            return rows;
+            return Provider.Default.Read(sql, Parameters);
         }
     }
 
