@@ -85,12 +85,7 @@ namespace Welririx.Core
                 return (UserInfo)user;
             }
             IAccessUser accessUser = user as IAccessUser;
-            if (accessUser != null)
-            {
-                return accessUser.UserInfo;
-            }
-            IComponent component = user as IComponent;
-            return component != null ? component.UserInfo : null;
+            return accessUser != null ? accessUser.UserInfo : null;
         }
 
         public static Type FindComponentType(Type type)

@@ -11,7 +11,7 @@ using Welririx.UI.Web;
 
 namespace Welririx.UI.Web.Controls
 {
-    public enum DataType { String, Numeric, Date, DateTime, Boolean }
+    public enum DataType { String, Numeric }
 
     /// <summary>Text box bound to a component property (Bind = "CompList id.Property..."); PopupMethod renders a "..." button.</summary>
     public class EditBox : System.Web.UI.WebControls.TextBox
