@@ -9,7 +9,6 @@ namespace Welririx.Core.Data
     public class Provider
     {
         private static readonly Provider s_default = new Provider();
-        private static readonly bool s_trace = !string.IsNullOrEmpty(Environment.GetEnvironmentVariable("WELRIRIX_SQL_TRACE"));
 
         public static Provider Default { get { return s_default; } }
 
@@ -35,11 +34,6 @@ namespace Welririx.Core.Data
         {
             SqliteCommand command = connection.CreateCommand();
             command.CommandText = sql;
-            if (s_trace)
-            {
-                // WELRIRIX_SQL_TRACE=1 prints every statement and its parameters to stderr.
-                Console.Error.WriteLine("SQL: " + sql + (parameters == null || parameters.Count == 0 ? "" : "  [" + string.Join(", ", parameters) + "]"));
-            }
             if (parameters != null)
             {
                 for (int i = 0; i < parameters.Count; i++)
@@ -57,6 +51,24 @@ namespace Welririx.Core.Data
             {
                 return command.ExecuteNonQuery();
             }
+        }
+
+        /// <summary>The rows of a select; parameters are used as given.</summary>
+        internal List<object[]> Read(string sql, IList<object> parameters)
+        {
+            List<object[]> rows = new List<object[]>();
+            using (SqliteConnection connection = Open())
+            using (SqliteCommand command = Command(connection, sql, parameters))
+            using (SqliteDataReader reader = command.ExecuteReader())
+            {
+                while (reader.Read())
+                {
+                    object[] row = new object[reader.FieldCount];
+                    reader.GetValues(row);
+                    rows.Add(row);
+                }
+            }
+            return rows;
         }
 
         public object ExecuteScalar(string sql, params object[] parameters)

@@ -18,7 +18,7 @@ namespace Welririx.Core
 
         private static string s_databasePath;
 
-        /// <summary>The SQLite file (the site sets it from appSetting Welririx.Database; tests set it). When unset, read from that appSetting ("~/" mapped in a web site).</summary>
+        /// <summary>The SQLite file (tests set it). When unset, read from appSetting Welririx.Database (in a web site "~/" is mapped and ~/App_Data/building.db is the default).</summary>
         public static string DatabasePath
         {
             get
@@ -26,9 +26,13 @@ namespace Welririx.Core
                 if (s_databasePath == null)
                 {
                     string configured = System.Configuration.ConfigurationManager.AppSettings["Welririx.Database"];
-                    if (!string.IsNullOrEmpty(configured) && configured.StartsWith("~", StringComparison.Ordinal) && System.Web.Hosting.HostingEnvironment.IsHosted)
+                    if (System.Web.Hosting.HostingEnvironment.IsHosted)
                     {
-                        configured = System.Web.Hosting.HostingEnvironment.MapPath(configured);
+                        configured = configured ?? "~/App_Data/building.db";
+                        if (configured.StartsWith("~", StringComparison.Ordinal))
+                        {
+                            configured = System.Web.Hosting.HostingEnvironment.MapPath(configured);
+                        }
                     }
                     return configured;
                 }
@@ -81,12 +85,7 @@ namespace Welririx.Core
                 return (UserInfo)user;
             }
             IAccessUser accessUser = user as IAccessUser;
-            if (accessUser != null)
-            {
-                return accessUser.UserInfo;
-            }
-            IComponent component = user as IComponent;
-            return component != null ? component.UserInfo : null;
+            return accessUser != null ? accessUser.UserInfo : null;
         }
 
         public static Type FindComponentType(Type type)
@@ -233,7 +232,7 @@ namespace Welririx.Core
                 string name = methodName.Substring(dot + 1);
                 MethodInfo target = type.GetMethods(BindingFlags.Static | BindingFlags.Public | BindingFlags.NonPublic)
                     .Where(m => m.Name == name && m.GetParameters().Length == args.Length)
-                    .FirstOrDefault(m => Accepts(m, args));
+                    .FirstOrDefault(m => Welririx.UI.Web.MethodBinder.Fits(m.GetParameters(), args, args.Length, out int exact));
                 if (target == null)
                 {
                     return Result.Error("Handler " + handlerKey + ": no static method " + methodName + " taking " + args.Length + " arguments.");
@@ -249,20 +248,6 @@ namespace Welririx.Core
                 result = Result.Error("Handler " + handlerKey + " failed", ex);
             }
             return result;
-        }
-
-        private static bool Accepts(MethodInfo method, object[] args)
-        {
-            ParameterInfo[] parameters = method.GetParameters();
-            for (int i = 0; i < parameters.Length; i++)
-            {
-                Type type = parameters[i].ParameterType;
-                if (args[i] == null ? (type.IsValueType && Nullable.GetUnderlyingType(type) == null) : !type.IsInstanceOfType(args[i]))
-                {
-                    return false;
-                }
-            }
-            return true;
         }
 
         public static SchemaLoader GetSchemaLoader(Provider provider)

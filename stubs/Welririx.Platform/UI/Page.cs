@@ -1,7 +1,6 @@
 // Stand-in for the Welririx platform (not the real product): the view page base and its request flow.
 using System;
 using System.Collections.Generic;
-using System.Configuration;
 using System.Linq;
 using System.Text;
 using System.Web;
@@ -36,7 +35,6 @@ namespace Welririx.UI.Web.Controls
         protected override void OnInit(EventArgs e)
         {
             base.OnInit(e);
-            ConfigureDatabase();
             CurrentApplet = Host.Find(Request.QueryString["aid"]);
             if (CurrentApplet == null)
             {
@@ -44,7 +42,7 @@ namespace Welririx.UI.Web.Controls
                 {
                     VisualApplet applet = Host.Create(Applet);
                     Host.NextUrl = null;
-                    Result result = RunSafely(applet, () => applet.Start());
+                    RunSafely(applet, () => applet.Start());
                     if (applet.Windows.Count == 0)
                     {
                         applet.Windows.Add(new AppletWindow { Url = Request.AppRelativeCurrentExecutionFilePath, Title = HeaderTitle });
@@ -212,15 +210,6 @@ namespace Welririx.UI.Web.Controls
         {
             string a = url.Split('?')[0];
             return string.Equals(a, path, StringComparison.OrdinalIgnoreCase);
-        }
-
-        private void ConfigureDatabase()
-        {
-            if (string.IsNullOrEmpty(ServerApplication.DatabasePath))
-            {
-                string path = ConfigurationManager.AppSettings["Welririx.Database"] ?? "~/App_Data/building.db";
-                ServerApplication.DatabasePath = path.StartsWith("~") ? Server.MapPath(path) : path;
-            }
         }
 
         private void RestoreContents()
@@ -537,7 +526,6 @@ namespace Welririx.UI.Web.Controls
                 System.Web.UI.Control target = string.IsNullOrEmpty(command.Target) ? null : WebPageHelper.FindById(this, command.Target);
                 CmdSetInternalButtonDisabled disable = command as CmdSetInternalButtonDisabled;
                 CmdShowTab showTab = command as CmdShowTab;
-                CmdSetCurrentTab currentTab = command as CmdSetCurrentTab;
                 CmdSetControlAttribute attribute = command as CmdSetControlAttribute;
                 CmdSetActionButtonCommandsVisibility visibility = command as CmdSetActionButtonCommandsVisibility;
                 if (disable != null && target is System.Web.UI.WebControls.WebControl)
@@ -547,10 +535,6 @@ namespace Welririx.UI.Web.Controls
                 else if (showTab != null && target != null)
                 {
                     target.Visible = showTab.Visible;
-                }
-                else if (currentTab != null && target is TabPane)
-                {
-                    ((TabPane)target).CurrentTab = currentTab.TabPageId;
                 }
                 else if (visibility != null && target != null)
                 {
@@ -585,14 +569,6 @@ namespace Welririx.UI.Web.Controls
             else if (attribute == "Required" && target is EditBox)
             {
                 ((EditBox)target).Required = flag;
-            }
-            else if (attribute == "CanDelete" && target is Grid)
-            {
-                ((Grid)target).State.CanDelete = flag;
-            }
-            else if (attribute == "CanAdd" && target is Grid)
-            {
-                ((Grid)target).State.CanAdd = flag;
             }
         }
 
