@@ -58,11 +58,15 @@ namespace Welririx.CDR.Building
 
         /// <summary>
         /// The result code must be valid for every inspection's type and the inspector must be an
-        /// inspector; otherwise nothing is saved.
+        /// inspector, and no entered value may be refused; otherwise nothing is saved.
         /// </summary>
         public Result OnSave()
         {
             Result result = Result.Success;
+            if (!ValidatePageControls())
+            {
+                return result;
+            }
             IInspection oEntered = (IInspection)CompList.GetByID(m_Inspection);
             IInspectionCollection oInspections = (IInspectionCollection)CompList.GetByID(m_Inspections);
             string code = oEntered.InspectionResult.Code;

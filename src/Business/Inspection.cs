@@ -157,6 +157,9 @@ namespace Welririx.CDR.Building
                         "SELECT MAX(2, COALESCE(MAX(LOGKEY), 0) + 1), @p0, @p1, @p2, @p3 FROM BLDGINSPLOG",
                         InspectionKey, now, CDRUtils.IsBlank(ResultBy.EmployeeID) ? " " : ResultBy.EmployeeID,
                         "Result recorded: " + InspectionResult.Code.Trim());
+                // The violations and log were written by SQL: their collections load again when next read.
+                InspectionCodeViolations.Clear();
+                Log.Clear();
             }
             catch (Exception ex)
             {

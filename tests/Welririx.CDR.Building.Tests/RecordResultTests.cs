@@ -134,7 +134,12 @@ INSERT INTO BLDGINSPDTLTYPE (APBLDGINSPDTLTYPEKEY, INSPTYPEKEY, ACCESSID, DESCRI
         {
             using (TestDb db = Seed())
             {
-                Record(2, "APPR");
+                VisualApplet a = Open(2);
+                Func<string> tabs = () => string.Join(",", Insp(a).InspectionCodeViolations.Cast<IInspectionCodeViolation>().Select(v => v.ViolationStatus.Code)) + "|" + Insp(a).Log.Count;
+                Assert.Equal("OPEN,COMP,OPEN|0", tabs());
+                Set(a, "ebInspectionResult", Code, "APPR");
+                Assert.True(a.CallMethod("OnRecordResultSave").IsSuccess);
+                Assert.Equal("COMP,COMP,COMP|1", tabs());
                 Assert.Equal("2|COMP;3|COMP;4|COMP", Row(db, "CODEVIOLKEY,VIOLSTATUS", "APBLDGINSPKEY = 2", "BLDGINSPCODEVIOL"));
                 Assert.Equal(2L, db.Scalar("SELECT COUNT(*) FROM BLDGINSPCODEVIOL WHERE STATUSDTTM IS NOT NULL"));
                 Assert.Equal("APPR", Row(db, "RESULT", "APBLDGINSPKEY = 2"));

@@ -155,10 +155,17 @@ INSERT INTO BLDGINSP (APBLDGINSPKEY, INSPTYPEKEY, RESULT, INSPECTEDBY, RESULTBY)
             group.SetControlValue("ebInspResult", "NOACC");
             group.CallMethod("OnSave");
             Assert.Equal("Invalid Inspection Result", group.ValidationMessages["ebInspResult"]);
+            group.ValidationMessages.Clear();
             group.SetControlValue("ebInspResult", "APPR");
             group.SetControlValue("ebInspBy", "CLERK");
             group.CallMethod("OnSave");
             Assert.Equal("Invalid Inspector", group.ValidationMessages["ebInspBy"]);
+            // A value the page refused (its message set as the page does) stops the save too.
+            group.ValidationMessages.Clear();
+            group.SetControlValue("ebInspBy", "INSP1");
+            group.Binds["ebInspStartedDate"] = "Inspection.StartDateTime";
+            group.SetValidationMessage("ebInspStartedDate", group.SetControlValue("ebInspStartedDate", "2026-02-30 09:00").Description);
+            Assert.True(group.CallMethod("OnSave").IsSuccess);
             Assert.False(group.IsClosed);
             Assert.Equal(0L, db.Scalar("SELECT COUNT(*) FROM BLDGINSP WHERE APBLDGINSPKEY IN (2, 4) AND RESULT <> ' '"));
         }
