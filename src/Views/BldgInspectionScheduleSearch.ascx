@@ -6,14 +6,10 @@
 	<wr:EditBox ID="ebApNumber" runat="server" Label="A/P #" Bind="Inspection.BuildingApplication.ApplicationNumber" PopupMethod="BldgApplicationsPopup" />
 	<wr:EditBox ID="ebApplType" runat="server" Label="Application Type" Bind="Inspection.BuildingApplication.ApplicationType.ApplicationType" />
 	<wr:EditBox ID="ebPriority" runat="server" Label="Priority" Bind="Inspection.BuildingApplication.Priority" />
-	<wr:Label ID="lblAddress" runat="server" Text="Address" />
-	<wr:UserControlContainer ID="UserControlContainer2" runat="server" />
-	<wr:EditBox ID="ebAddrArea" runat="server" Label="Area" />
 </wr:GroupBox>
 <wr:GroupBox ID="gbInspSearchCriteria" runat="server" Text="Inspection">
 	<wr:EditBox ID="ebInspType" runat="server" Label="Inspection Type" Bind="Inspection.InspectionType.Code" />
 	<wr:EditBox ID="ebAssignedTo" runat="server" Label="Inspector" Bind="Inspection.AssignedTo.EmployeeID" />
-	<wr:EditBox ID="ebSupervisor" runat="server" Label="Supervisor" />
 	<wr:SearchRange ID="srScheduleDate" runat="server" Label="Scheduled" Bind="Inspection.ScheduledDateTime" />
 	<wr:CheckBox ID="cbUnscheduledOnly" runat="server" Text="Unscheduled only" />
 	<wr:CheckBox ID="cbUnassignedOnly" runat="server" Text="Unassigned only" />

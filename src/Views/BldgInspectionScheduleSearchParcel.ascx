@@ -7,12 +7,10 @@
 	<wr:EditBox ID="ebApplType" runat="server" Label="Application Type" Bind="Inspection.BuildingApplication.ApplicationType.ApplicationType" />
 	<wr:EditBox ID="ebPriority" runat="server" Label="Priority" Bind="Inspection.BuildingApplication.Priority" />
 	<wr:EditBox ID="ebParcel" runat="server" Label="Parcel" Bind="Inspection.BuildingApplication.Parcel.ParcelNumber" />
-	<wr:EditBox ID="ebParcelArea" runat="server" Label="Area" />
 </wr:GroupBox>
 <wr:GroupBox ID="gbInspSearchCriteria" runat="server" Text="Inspection">
 	<wr:EditBox ID="ebInspType" runat="server" Label="Inspection Type" Bind="Inspection.InspectionType.Code" />
 	<wr:EditBox ID="ebAssignedTo" runat="server" Label="Inspector" Bind="Inspection.AssignedTo.EmployeeID" />
-	<wr:EditBox ID="ebSupervisor" runat="server" Label="Supervisor" />
 	<wr:SearchRange ID="srScheduleDate" runat="server" Label="Scheduled" Bind="Inspection.ScheduledDateTime" />
 	<wr:EditBox ID="ebInspResult" runat="server" Label="Result" Bind="Inspection.InspectionResult.Code" />
 	<wr:CheckBox ID="cbUnscheduledOnly" runat="server" Text="Unscheduled only" />
