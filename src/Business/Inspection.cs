@@ -99,10 +99,24 @@ namespace Welririx.CDR.Building
             InspectionTypeNumber = Converter.CastToInt(ExecuteScalar(
                 "SELECT COALESCE(MAX(TYPENO), 0) + 1 FROM BLDGINSP WHERE APBLDGKEY = @p0 AND INSPTYPEKEY = @p1",
                 BuildingApplication.BuildingApplicationKey, InspectionType.InspectionTypeKey));
-            IsScheduled = ScheduledDateTime != NullDefault.DateTimeDefault;
-            IsAssigned = !CDRUtils.IsBlank(AssignedTo.EmployeeID);
+            SetScheduleFlags();
             LastModifiedDateTime = ServerApplication.GetDateNow();
             return Add();
+        }
+
+        /// <summary>
+        /// Saves this inspection with IsScheduled/IsAssigned following the date and assignee.
+        /// </summary>
+        public override Result Update()
+        {
+            SetScheduleFlags();
+            return base.Update();
+        }
+
+        void SetScheduleFlags()
+        {
+            IsScheduled = ScheduledDateTime != NullDefault.DateTimeDefault;
+            IsAssigned = !CDRUtils.IsBlank(AssignedTo.EmployeeID);
         }
 
         /// <summary>

@@ -192,6 +192,26 @@ INSERT OR REPLACE INTO BLDGINSPDTLTYPE (APBLDGINSPDTLTYPEKEY, INSPTYPEKEY, ACCES
         }
 
         [Fact]
+        public void SaveSetsAndClearsTheScheduledAndAssignedFlags()
+        {
+            InProcess(db =>
+            {
+                InfoViewerApplet v = Open("J12ALL", 12003);
+                v.Binds["sched"] = "Inspection.ScheduledDateTime";
+                v.Binds["insp"] = "Inspection.AssignedTo.EmployeeID";
+                Func<object> flags = () => db.Scalar("SELECT ISSCHEDULED || ISASSIGNED FROM BLDGINSP WHERE APBLDGINSPKEY = 12003");
+                v.SetControlValue("sched", "2030-01-07 09:00");
+                v.SetControlValue("insp", "J12ALL");
+                Assert.True(v.CallMethod("UpdateRule").IsSuccess);
+                Assert.Equal("YY", flags());
+                v.SetControlValue("sched", "");
+                v.SetControlValue("insp", "");
+                Assert.True(v.CallMethod("UpdateRule").IsSuccess);
+                Assert.Equal("NN", flags());
+            });
+        }
+
+        [Fact]
         public void ViewerButtonsOpenOnlyAboveTheKeyLimits()
         {
             InProcess(db =>
