@@ -41,9 +41,9 @@ namespace Welririx.CDR
         }
 
         /// <summary>
-        /// Writes the ticked fields to every loaded record. A record whose schedule condition
-        /// refuses the new values is not saved, and the refusals are shown; the window closes when
-        /// every record was saved.
+        /// Writes the ticked fields to every loaded record. A ticked date box holding text that is
+        /// not a date saves nothing. A record whose schedule condition refuses the new values is
+        /// not saved, and the refusals are shown; the window closes when every record was saved.
         /// </summary>
         public Result OnSave()
         {
@@ -54,6 +54,10 @@ namespace Welririx.CDR
             bool timePref = Ticked("cbTimePref");
             bool assignedTo = Ticked("cbAssignedTo");
             bool comments = Ticked("cbComments");
+            if (!ValidDate(callDate, "ebCallDateTime") | !ValidDate(scheduleDate, "ebScheduledDateTime"))
+            {
+                return result;
+            }
             IComponent comp;
             for (int i = 0; (comp = CompList.GetByID(CompListID + i)) != null; i++)
             {
@@ -63,9 +67,7 @@ namespace Welririx.CDR
                 }
                 if (scheduleDate)
                 {
-                    DateTime scheduled = DateValue("ebScheduledDateTime");
-                    SetProperty(comp, "ScheduledDateTime", scheduled);
-                    SetProperty(comp, "IsScheduled", scheduled != NullDefault.DateTimeDefault);
+                    SetProperty(comp, "ScheduledDateTime", DateValue("ebScheduledDateTime"));
                     SetProperty(GetProperty(comp, "ScheduledBy"), "EmployeeID", CurrentUser.Employee.EmployeeID);
                 }
                 if (timePref)
@@ -76,7 +78,6 @@ namespace Welririx.CDR
                 {
                     string employeeId = TextValue("ebAssignedTo").Trim();
                     SetProperty(GetProperty(comp, "AssignedTo"), "EmployeeID", employeeId.Length > 0 ? employeeId : " ");
-                    SetProperty(comp, "IsAssigned", employeeId.Length > 0);
                 }
                 if (comments)
                 {
@@ -118,6 +119,21 @@ namespace Welririx.CDR
         private string TextValue(string controlId)
         {
             return Converter.CastToString(GetControlValueContaining(controlId));
+        }
+
+        /// <summary>
+        /// False, with a message on the box, when it is ticked and holds text that is not a date.
+        /// </summary>
+        private bool ValidDate(bool ticked, string controlId)
+        {
+            string text = TextValue(controlId).Trim();
+            DateTime value;
+            if (ticked && text.Length > 0 && !DateTime.TryParse(text, out value))
+            {
+                SetValidationMessage(GetDecoratedName(controlId), "Invalid date '" + text + "'.");
+                return false;
+            }
+            return true;
         }
 
         private DateTime DateValue(string controlId)

@@ -141,6 +141,19 @@ INSERT INTO BLDGINSP (APBLDGINSPKEY, INSPTYPEKEY, APBLDGKEY, SCHEDDTTM, SCHEDBY,
         }
 
         [Fact]
+        public void AnUnreadableTickedDateIsRefusedAndNothingSaved()
+        {
+            VisualApplet schedule = Schedule(Search("INSP1"), "2", "3");
+            Set(schedule, "cbScheduleDate", true, "ebScheduledDateTime", "banana", "cbCallDate", true, "ebCallDateTime", "2030-02-30", "cbComments", true, "hcComments", "x");
+            Assert.True(schedule.CallMethod("OnSave").IsSuccess);
+
+            Assert.Equal("Invalid date 'banana'.|Invalid date '2030-02-30'.", schedule.ValidationMessages["ebScheduledDateTime"] + "|" + schedule.ValidationMessages["ebCallDateTime"]);
+            Assert.False(schedule.IsClosed);
+            Assert.Equal("2030-01-02 08:00:00|-| | |N|N|AM|old", Row(2));
+            Assert.Equal("-|2030-01-08 09:00:00|INSP2| |Y|N| |-", Row(3));
+        }
+
+        [Fact]
         public void RefusedScheduleConditionIsShownAndThatInspectionNotSaved()
         {
             VisualApplet schedule = Schedule(Search("INSP1"), "2", "4");
