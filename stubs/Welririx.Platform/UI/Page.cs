@@ -389,6 +389,11 @@ namespace Welririx.UI.Web.Controls
                 Grid grid = control as Grid;
                 if (button != null && Request.Form[button.UniqueID] != null && !string.IsNullOrEmpty(button.Method))
                 {
+                    if (button.Method == "UpdateRule" && applet.ValidationMessages.Count > 0)
+                    {
+                        // As in the platform's update flow, a record with a refused posted value is not updated.
+                        continue;
+                    }
                     applet.VContext.SourceID = button.ClientID;
                     System.Web.UI.Control argument = string.IsNullOrEmpty(button.CommandArgument) ? null : WebPageHelper.FindById(this, button.CommandArgument);
                     RunSafely(applet, () => argument == null ? applet.CallMethod(button.Method) : applet.CallMethod(button.Method, argument.ClientID));
