@@ -26,21 +26,28 @@ namespace Welririx.CDR.Building
         }
 
         /// <summary>
-        /// Opens the inspection type popup for the type of the application entered so far.
+        /// Opens the inspection type popup: with the application entered so far, for the new
+        /// inspection of that application and only the types the user may create; else for every
+        /// application type.
         /// </summary>
         public Result OnInspectionTypePopup()
         {
             IInspection oInspection = (IInspection)CompList.GetByID(m_Inspection);
             IBuildingApplication oApplication;
             Result result = FindApplication(oInspection, out oApplication);
-            int applTypeKey = result.IsSuccess && !result.IsNoDataFound ? oApplication.ApplicationType.ApplicationTypeKey : 1;
-            return CallChildApplet("Welririx.CDR.Building.BldgInspectionTypePopupApplet", new EventDelegate(SystemPopupClosed), true, applTypeKey);
+            if (!result.IsSuccess || result.IsNoDataFound)
+            {
+                return CallChildApplet("Welririx.CDR.Building.BldgInspectionTypePopupApplet", new EventDelegate(SystemPopupClosed), true, 1);
+            }
+            oInspection.BuildingApplication = oApplication;
+            return CallChildApplet("Welririx.CDR.Building.BldgInspectionTypePopupApplet", new EventDelegate(SystemPopupClosed), true, oInspection, true);
         }
 
         /// <summary>
-        /// Adds the entered inspection to its application with the next type number. An unknown
-        /// application number or inspection type, an assignee who is not an inspector, or a
-        /// refused schedule condition saves nothing.
+        /// Adds the entered inspection to its application with the next type number, called by
+        /// the signed-in employee (at the time of the save when no call date was entered). An
+        /// unknown application number or inspection type, an assignee who is not an inspector, or
+        /// a refused schedule condition saves nothing.
         /// </summary>
         public Result OnSave()
         {
@@ -72,6 +79,11 @@ namespace Welririx.CDR.Building
             oInspection.BuildingApplication = oApplication;
             oInspection.InspectionType = oType;
             oInspection.AssignedTo.EmployeeID = assignedTo.Length > 0 ? assignedTo : " ";
+            oInspection.CallBy.EmployeeID = CurrentUser.Employee.EmployeeID;
+            if (oInspection.CallDateTime == NullDefault.DateTimeDefault)
+            {
+                oInspection.CallDateTime = ServerApplication.GetDateNow();
+            }
             if (oInspection.ScheduledDateTime != NullDefault.DateTimeDefault)
             {
                 oInspection.ScheduledBy.EmployeeID = CurrentUser.Employee.EmployeeID;
