@@ -54,7 +54,8 @@ namespace Welririx.CDR
             bool timePref = Ticked("cbTimePref");
             bool assignedTo = Ticked("cbAssignedTo");
             bool comments = Ticked("cbComments");
-            if (!ValidDate(callDate, "ebCallDateTime") | !ValidDate(scheduleDate, "ebScheduledDateTime"))
+            DateTime callDateTime, scheduledDateTime;
+            if (!ReadDate(callDate, "ebCallDateTime", out callDateTime) | !ReadDate(scheduleDate, "ebScheduledDateTime", out scheduledDateTime))
             {
                 return result;
             }
@@ -63,11 +64,11 @@ namespace Welririx.CDR
             {
                 if (callDate)
                 {
-                    SetProperty(comp, "CallDateTime", DateValue("ebCallDateTime"));
+                    SetProperty(comp, "CallDateTime", callDateTime);
                 }
                 if (scheduleDate)
                 {
-                    SetProperty(comp, "ScheduledDateTime", DateValue("ebScheduledDateTime"));
+                    SetProperty(comp, "ScheduledDateTime", scheduledDateTime);
                     SetProperty(GetProperty(comp, "ScheduledBy"), "EmployeeID", CurrentUser.Employee.EmployeeID);
                 }
                 if (timePref)
@@ -122,24 +123,18 @@ namespace Welririx.CDR
         }
 
         /// <summary>
-        /// False, with a message on the box, when it is ticked and holds text that is not a date.
+        /// The box's date (the null date when empty). False, with a message on the box, when it is
+        /// ticked and holds text that is not a date.
         /// </summary>
-        private bool ValidDate(bool ticked, string controlId)
+        private bool ReadDate(bool ticked, string controlId, out DateTime value)
         {
             string text = TextValue(controlId).Trim();
-            DateTime value;
-            if (ticked && text.Length > 0 && !DateTime.TryParse(text, out value))
+            if (DateTime.TryParse(text, out value) || !ticked || text.Length == 0)
             {
-                SetValidationMessage(GetDecoratedName(controlId), "Invalid date '" + text + "'.");
-                return false;
+                return true;
             }
-            return true;
-        }
-
-        private DateTime DateValue(string controlId)
-        {
-            DateTime value;
-            return DateTime.TryParse(TextValue(controlId), out value) ? value : NullDefault.DateTimeDefault;
+            SetValidationMessage(GetDecoratedName(controlId), "Invalid date '" + text + "'.");
+            return false;
         }
 
         private static object GetProperty(object target, string name)
