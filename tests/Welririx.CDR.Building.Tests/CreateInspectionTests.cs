@@ -2,7 +2,6 @@ using System;
 using System.Linq;
 using Welririx.Core.AccessControl;
 using Welririx.UI.Web;
-using Welririx.UI.Web.Controls;
 using Xunit;
 
 namespace Welririx.CDR.Building.Tests
@@ -96,12 +95,7 @@ INSERT INTO BLDGINSPTYPE (INSPTYPEKEY, INSPTYPE, APTYPEKEY, SCHEDCONDHANDLERKEY)
                 db.Exec(Data + "INSERT INTO USERACCESS VALUES ('INSP1', 'CDR/Building/Application Types/Residential/Inspection/FRAME/Create Inspection/Create Inspection');");
                 VisualApplet a = Open("INSP1", "ebApplicationNumber", "BuildingApplication.ApplicationNumber", "B-1");
                 Assert.True(a.CallMethod("OnInspectionTypePopup").IsSuccess);
-                VisualApplet popup = AppletHost.Current.Applets.Single(c => c.Parent == a);
-                GridState grid = new GridState("gdSearch") { KeyColumn = "INSPTYPE" };
-                grid.AddColumn("InspectionType.Code", "InspectionType.Code", "InspectionType.Code");
-                popup.SetControlValue("gdSearch", grid);
-                Assert.True(popup.CallMethod("PerformSearch").IsSuccess);
-                Assert.Equal(new object[] { "FRAME" }, grid.Rows.Select(r => r.Key));
+                Assert.Equal(new[] { "FRAME" }, PopupRestrictionTests.Types(AppletHost.Current.Applets.Single(c => c.Parent == a)));
             }
         }
     }

@@ -119,7 +119,7 @@ INSERT INTO BLDGINSP (APBLDGINSPKEY, INSPTYPEKEY, APBLDGKEY) VALUES (2, 2, 2), (
             return state.Rows.Select(r => GridState.KeyText(r.Key)).ToArray();
         }
 
-        static string[] Types(VisualApplet a)
+        internal static string[] Types(VisualApplet a)
         {
             return Keys(a, "gdSearch", "INSPTYPE", "PerformSearch", "InspectionType.Code");
         }
