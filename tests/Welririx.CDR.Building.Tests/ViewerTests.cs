@@ -137,12 +137,15 @@ INSERT OR REPLACE INTO BLDGINSPDTLTYPE (APBLDGINSPDTLTYPEKEY, INSPTYPEKEY, ACCES
         }
 
         [Fact]
-        public void SaveWithARefusedValueSavesNothingAndCloseStillWorks()
+        public void SaveWithARefusedValueSavesNothingEvenWhenPressedAgainAndCloseStillWorks()
         {
             Browser b = OpenPage();
             b.Click("btSave", "tabPage1_uc$ebScheduledDateTime", "2030-13-45 25:00", "tabPage1_uc$ebLocation", "Lot 12x");
             Assert.Contains("Invalid value &#39;2030-13-45 25:00&#39;", b.Html);
             Assert.DoesNotContain("The record was saved.", b.Html);
+            Assert.Equal("Lot 12", site.Db.Scalar("SELECT LOC FROM BLDGINSP WHERE APBLDGINSPKEY = 12002"));
+            b.Click("btSave");
+            Assert.Contains("Invalid value &#39;2030-13-45 25:00&#39;", b.Html);
             Assert.Equal("Lot 12", site.Db.Scalar("SELECT LOC FROM BLDGINSP WHERE APBLDGINSPKEY = 12002"));
             b.Click("btClose");
             Assert.Null(b.Field("ebInspectionNo"));

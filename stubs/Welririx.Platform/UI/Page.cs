@@ -20,6 +20,9 @@ namespace Welririx.UI.Web.Controls
     {
         private bool m_redirecting;
 
+        /// <summary>Boxes whose text the last post refused: their text is written and checked again even when unchanged.</summary>
+        private HashSet<string> m_refused = new HashSet<string>();
+
         public string HeaderTitle { get; set; }
 
         /// <summary>Moniker of the applet the page creates when it is opened without aid.</summary>
@@ -77,6 +80,7 @@ namespace Welririx.UI.Web.Controls
             RunSafely(applet, () => applet.RunRetrieveStateSettings());
             if (post)
             {
+                m_refused = new HashSet<string>(applet.ValidationMessages.Keys);
                 applet.ValidationMessages.Clear();
             }
             List<string> selectionChanged = RegisterControls(this, post);
@@ -262,7 +266,7 @@ namespace Welririx.UI.Web.Controls
                     {
                         string previous = values[key] as string ?? "";
                         values[key] = posted;
-                        if (posted != previous)
+                        if (posted != previous || m_refused.Contains(key))
                         {
                             WriteBound(applet, key, edit.Bind, posted);
                             edit.RaiseChanged();
