@@ -117,6 +117,9 @@ INSERT INTO BLDGINSP (APBLDGINSPKEY, INSPTYPEKEY, APBLDGKEY, SCHEDDTTM, SCHEDBY,
             Set(search, "uc_srScheduleDate", new SearchRangeValue("2030-01-08", "2030-01-08"));
             search.CallMethod("PerformSearch");
             Assert.Equal("3", Keys(search));
+            Set(search, "uc_srScheduleDate", new SearchRangeValue("2030-01-08", "2030-01-10 09:00"));
+            search.CallMethod("PerformSearch");
+            Assert.Equal("3,6", Keys(search));
         }
 
         [Fact]

@@ -171,6 +171,10 @@ namespace Welririx.Search
                     {
                         wheres.Add(new IDOperativeByCommonID(Product, bind, ComparisonOperator.LessThan, day.AddDays(1)));
                     }
+                    else if (DateTime.TryParseExact(range.To.Trim(), "yyyy-MM-dd HH:mm", System.Globalization.CultureInfo.InvariantCulture, System.Globalization.DateTimeStyles.None, out day))
+                    {
+                        wheres.Add(new IDOperativeByCommonID(Product, bind, ComparisonOperator.LessThan, day.AddMinutes(1)));
+                    }
                     else if (range.To.Trim().Length > 0)
                     {
                         wheres.Add(new IDOperativeByCommonID(Product, bind, ComparisonOperator.LessThanEquals, range.To.Trim()));
