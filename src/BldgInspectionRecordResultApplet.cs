@@ -1643,16 +1643,16 @@ namespace Welririx.CDR.Building
 				string sApplicationType = oInspection.InspectionType.ApplicationType.ApplicationType;
 				string sInspectionType = oInspection.InspectionType.Code;
 
-				// Tab and save-button access is recalculated only when the application/inspection
-				// type pair changes.
+				string uri2 = "CDR/Building/Application Types/" + sApplicationType + "/Inspection/" + sInspectionType + "/Record Inspection Results/Record Inspection Results";
+				string uri3 = "CDR/Building/Status Codes/Inspection/Record Inspection Results/View/Status/" + oInspection.BuildingApplication.BuildingApplicationStatus.Code;
+
+				// Tab access is recalculated only when the application/inspection type pair
+				// changes.
 				if(this.CurrentInspType==null || CurrentInspType != sApplicationType + "/" + sInspectionType )
 				{
 					CurrentInspType = sApplicationType + "/" + sInspectionType;
 					
 					result += SetAccessOnTabPanes(sApplicationType, sInspectionType, oInspection);
-
-					string uri2 = "CDR/Building/Application Types/" + sApplicationType + "/Inspection/" + sInspectionType + "/Record Inspection Results/Record Inspection Results";
-					string uri3 = "CDR/Building/Status Codes/Inspection/Record Inspection Results/View/Status/" + oInspection.BuildingApplication.BuildingApplicationStatus.Code;
 
 					// Saving needs the record-result right for the type and the view right for the
 					// application's status.
@@ -1661,9 +1661,9 @@ namespace Welririx.CDR.Building
 				}
 				else if (cameFromNextPrevious)
 				{
-					// Same type reached by next or previous keeps the tab settings and re-enables
-					// the save buttons.
-					DisableSaveButton(false);
+					// Same type reached by next or previous keeps the tab settings; the save
+					// buttons follow the rights for the new inspection's application status.
+					DisableSaveButton(!CurrentUser.HaveAccRight(uri2, uri3));
 				}
 			}
 			return result;

@@ -255,6 +255,12 @@ INSERT INTO BLDGINSPDTLTYPE (APBLDGINSPDTLTYPEKEY, INSPTYPEKEY, ACCESSID, DESCRI
                 Assert.Equal("Unit 2", Insp(a).Location);
                 Assert.False(saveDisabled());
                 Assert.True(a.ClientCommands.OfType<CmdShowTab>().Single(c => c.Target == "tpgLog").Visible);
+
+                // Another inspection of the same type keeps the buttons disabled for a user without the right.
+                a.MoveNext();
+                a.MoveNext();
+                Assert.Equal(4, Insp(a).InspectionKey);
+                Assert.True(saveDisabled());
             }
         }
 
