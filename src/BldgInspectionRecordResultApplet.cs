@@ -1334,7 +1334,7 @@ namespace Welririx.CDR.Building
 				// Grids are told apart by a substring of their decorated id.
 				if(gs.ID.IndexOf("gridApplicationDetails") != -1)
 				{
-					foreach (int deletedKey in gs.DeletedKeys)
+					foreach (int deletedKey in new ArrayList(gs.DeletedKeys))
 					{
 						IApplicationDetail oAD = (IApplicationDetail)NewComponent("Welririx.CDR.Building.ApplicationDetail");
 						oAD.ApplicationDetailKey = deletedKey;
@@ -1361,6 +1361,9 @@ namespace Welririx.CDR.Building
 									{
 										// The base delete runs once per permitted key; the grid is
 										// refreshed after the loop either way.
+										// The base delete removes every key in DeletedKeys, so it is handed this row alone.
+										gs.DeletedKeys.Clear();
+										gs.DeletedKeys.Add(deletedKey);
 										result += base.DeleteGridRows(gs);
 									}
 									else
@@ -1383,7 +1386,7 @@ namespace Welririx.CDR.Building
 				}
 				else if(gs.ID.IndexOf("gridInspectionDetails") != -1)
 				{
-					foreach (int deletedKey in gs.DeletedKeys)
+					foreach (int deletedKey in new ArrayList(gs.DeletedKeys))
 					{
 						IInspectionDetail oID = (IInspectionDetail)
 							NewComponent(InspectionDetailMoniker);
@@ -1406,6 +1409,9 @@ namespace Welririx.CDR.Building
 									if(CurrentUser.HaveAccRight(sAccPath + "/Delete",
 										"CDR/Building/Status Codes/Inspection/Inspection Detail/Delete/Status/" + oIns.BuildingApplication.BuildingApplicationStatus.Code))
 									{
+										// The base delete removes every key in DeletedKeys, so it is handed this row alone.
+										gs.DeletedKeys.Clear();
+										gs.DeletedKeys.Add(deletedKey);
 										result += base.DeleteGridRows(gs);
 									}
 									else

@@ -1046,7 +1046,7 @@ namespace Welririx.CDR.Building
          // Delete UI access check on app and inspection details
          if (gs.ID.IndexOf("gridApplicationDetails") != -1)
          {
-            foreach (int nKey in gs.DeletedKeys)
+            foreach (int nKey in new ArrayList(gs.DeletedKeys))
             {
                IApplicationDetail detail = (IApplicationDetail)NewComponent("Welririx.CDR.Building.ApplicationDetail");
                detail.ApplicationDetailKey = nKey;
@@ -1071,6 +1071,9 @@ namespace Welririx.CDR.Building
 
                         if (CurrentUser.HaveAccRight(strAccessPath + "/Delete", "CDR/Building/Status Codes/Application Detail/Delete/Status/" + detail.BuildingApplication.BuildingApplicationStatus.Code))
                         {
+                           // The base delete removes every key in DeletedKeys, so it is handed this row alone.
+                           gs.DeletedKeys.Clear();
+                           gs.DeletedKeys.Add(nKey);
                            resCT += base.DeleteGridRows(gs);
                         }
                         else
@@ -1095,7 +1098,7 @@ namespace Welririx.CDR.Building
          }
          else if (gs.ID.IndexOf("gridInspectionDetails") != -1)
          {
-            foreach (int nKey in gs.DeletedKeys)
+            foreach (int nKey in new ArrayList(gs.DeletedKeys))
             {
                IInspectionDetail detail = (IInspectionDetail)NewComponent(InspectionDetailMoniker);
                detail.InspectionDetailKey = nKey;
@@ -1116,6 +1119,9 @@ namespace Welririx.CDR.Building
 
                         if (CurrentUser.HaveAccRight(strAccessPath + "/Delete", "CDR/Building/Status Codes/Inspection/Inspection Detail/Delete/Status/" + detail.Inspection.BuildingApplication.BuildingApplicationStatus.Code))
                         {
+                           // The base delete removes every key in DeletedKeys, so it is handed this row alone.
+                           gs.DeletedKeys.Clear();
+                           gs.DeletedKeys.Add(nKey);
                            resCT += base.DeleteGridRows(gs);
                         }
                         else

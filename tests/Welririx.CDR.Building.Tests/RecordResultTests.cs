@@ -265,6 +265,31 @@ INSERT INTO BLDGINSPDTLTYPE (APBLDGINSPDTLTYPEKEY, INSPTYPEKEY, ACCESSID, DESCRI
         }
 
         [Fact]
+        public void DeletesOnlyTheDetailRowsTheUserMayDelete()
+        {
+            using (TestDb db = Seed())
+            {
+                db.Exec(@"
+INSERT INTO ACCESSITEM VALUES (2, 'CDR/Building/Details/Edit');
+INSERT INTO BLDGINSPDTLTYPE (APBLDGINSPDTLTYPEKEY, INSPTYPEKEY, ACCESSID, DESCRIPTION) VALUES (3, 2, 2, 'Rebar');
+INSERT INTO BLDGINSPDTL VALUES (2, 2, 2), (3, 2, 3);
+INSERT INTO APBLDGDTLTYPE VALUES (2, 2, 0, 'Owner'), (3, 2, 2, 'Truss');
+INSERT INTO APBLDGDTL VALUES (2, 2, 2), (3, 2, 3);");
+                VisualApplet a = Open(2);
+                foreach (string[] grid in new[] { new[] { "gridInspectionDetails", "Inspection.InspectionDetails", "BLDGINSPDTL", "APBLDGINSPDTLKEY", "Smoke detectors inspection" },
+                    new[] { "gridApplicationDetails", "Inspection.BuildingApplication.ApplicationDetails", "APBLDGDTL", "APBLDGDTLKEY", "Owner application" } })
+                {
+                    GridState gs = new GridState("uc_" + grid[0]) { Bind = grid[1] };
+                    a.SetControlValue(gs.ID, gs);
+                    gs.DeletedKeys.AddRange(new[] { 2, 3 });
+                    a.CallMethod("DeleteGridRows", gs);
+                    Assert.Equal("User does not have access to delete " + grid[4] + " details.", a.ValidationMessages[gs.ID]);
+                    Assert.Equal("2", Row(db, grid[3], "1", grid[2]));
+                }
+            }
+        }
+
+        [Fact]
         public void AddsAnInspectionDetailTypeOnce()
         {
             using (TestDb db = Seed())

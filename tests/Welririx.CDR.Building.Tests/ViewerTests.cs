@@ -45,7 +45,8 @@ INSERT OR REPLACE INTO BLDGINSP (APBLDGINSPKEY, INSPTYPEKEY, TYPENO, APBLDGKEY, 
 INSERT OR REPLACE INTO BLDGINSPCODEVIOL (CODEVIOLKEY, APBLDGINSPKEY, CODEVIOLATION, VIOLSTATUS) VALUES (12002, 12002, 'J12 viol', 'OPEN');
 INSERT OR REPLACE INTO BLDGINSPLOG (LOGKEY, APBLDGINSPKEY, DESCRIPTION) VALUES (12002, 12002, 'J12 log');
 INSERT OR REPLACE INTO ACCESSITEM VALUES (12002, 'CDR/Building/Inspection Details/J12/Edit');
-INSERT OR REPLACE INTO BLDGINSPDTLTYPE (APBLDGINSPDTLTYPEKEY, INSPTYPEKEY, ACCESSID, DESCRIPTION) VALUES (12002, 12002, 12002, 'J12 detail');");
+INSERT OR REPLACE INTO ACCESSITEM VALUES (12003, 'CDR/Building/Application Types/J12Type/Detail/Edit');
+INSERT OR REPLACE INTO BLDGINSPDTLTYPE (APBLDGINSPDTLTYPEKEY, INSPTYPEKEY, ACCESSID, DESCRIPTION) VALUES (12002, 12002, 12002, 'J12 detail'), (12003, 12002, 12003, 'J12 own');");
         }
 
         static void InProcess(Action<TestDb> test)
@@ -284,18 +285,25 @@ INSERT OR REPLACE INTO BLDGINSPDTLTYPE (APBLDGINSPDTLTYPEKEY, INSPTYPEKEY, ACCES
                 InfoViewerApplet v = Open("J12ALL", 12002);
                 GridState details = new GridState("tpgApplViewer9_uc_gridInspectionDetails") { Bind = "Inspection.InspectionDetails" };
                 v.SetControlValue(details.ID, details);
-                v.CallMethod("OnAddInspectionDetail");
-                Child(v, "PopupApplet").CloseModalView(new object[] { "Welririx.CDR.Building", "ProjInspectionDetailBlankPage", 12002 });
-                Assert.Single(details.Rows);
-                object key = db.Scalar("SELECT APBLDGINSPDTLKEY FROM BLDGINSPDTL WHERE APBLDGINSPKEY = 12002");
+                foreach (int type in new[] { 12002, 12003 })
+                {
+                    v.CallMethod("OnAddInspectionDetail");
+                    Child(v, "PopupApplet").CloseModalView(new object[] { "Welririx.CDR.Building", "ProjInspectionDetailBlankPage", type });
+                }
+                Assert.Equal(2, details.Rows.Count);
+                object key = db.Scalar("SELECT APBLDGINSPDTLKEY FROM BLDGINSPDTL WHERE APBLDGINSPKEY = 12002 AND APBLDGINSPDTLTYPEKEY = 12002");
                 v.CallMethod("OnAddDetail");
                 Assert.Equal("BldgApplicationDetailsPopupApplet(12002,J12ST,True)", Viewers());
 
-                details.DeletedKeys.Add(Convert.ToInt32(key));
+                // J12TYPE may delete the J12 own detail only: the other row stays.
+                details.DeletedKeys.AddRange(details.Rows.Select(r => Convert.ToInt32(r.Key)).ToList());
                 AppletHost.DefaultUser = AccessUser.SignIn("J12TYPE");
                 v.CallMethod("DeleteGridRows", details);
                 Assert.Equal("User does not have access to delete J12 detail inspection details.", v.ValidationMessages[details.ID]);
-                Assert.Single(details.Rows);
+                Assert.Equal(Convert.ToString(key), GridState.KeyText(Assert.Single(details.Rows).Key));
+                Assert.Equal(Convert.ToString(key), db.Scalar("SELECT GROUP_CONCAT(APBLDGINSPDTLKEY) FROM BLDGINSPDTL WHERE APBLDGINSPKEY = 12002"));
+                details.DeletedKeys.Clear();
+                details.DeletedKeys.Add(Convert.ToInt32(key));
                 AppletHost.DefaultUser = AccessUser.SignIn("J12ALL");
                 v.CallMethod("DeleteGridRows", details);
                 Assert.Empty(details.Rows);
