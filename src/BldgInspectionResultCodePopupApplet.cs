@@ -78,9 +78,9 @@ namespace Welririx.CDR.Building
         {
             Result result = Result.Success;
 
-            // Deletion only goes ahead when the lookup of inspections using the code succeeds with
-            // no data found; any other outcome, including a missing grid, is treated as the code
-            // being in use.
+            // Deletion only goes ahead when the lookup of inspections using each code succeeds
+            // with no data found; any other outcome, including a missing grid, is treated as a
+            // code being in use.
             result = OnInspectionResultDelete();
             if (result.IsSuccess && result.IsNoDataFound)
             {
@@ -218,9 +218,9 @@ namespace Welririx.CDR.Building
                     }
                 }
 
-                // The result is overwritten here, so failures from the loads above are not
-                // returned to the caller.
-                result = OpenModalWindow(PageUrl, 800, 536, "Result Code Popup");
+                // The window opens either way; failures from the loads above are returned with
+                // its result.
+                result += OpenModalWindow(PageUrl, 800, 536, "Result Code Popup");
             }
 
             return result;
@@ -237,26 +237,34 @@ namespace Welririx.CDR.Building
                 return new Result(100, ResultSeverity.Critical, "Could not find grid or grids deleted keys in control list");
             }
 
-            // Only the first deleted key is checked, even when several rows were deleted.
-            string deletedresultcode = (string)gridResults.DeletedKeys[0];
-            // A blank or single space code skips the lookup and returns Success; that is not
-            // counted as no data found, so DeleteGridRows refuses the delete.
-            if (deletedresultcode != null && deletedresultcode.Length > 0
-                && (deletedresultcode.CompareTo(" ") != 0))
+            // Every deleted key is checked; the first code still in use, or a blank code, ends the
+            // check, and DeleteGridRows then refuses the delete.
+            foreach (string deletedresultcode in gridResults.DeletedKeys)
             {
-                IInspectionCollection resultInspections = (IInspectionCollection)NewComponent("Welririx.CDR.Building.InspectionCollection");
-                if (resultInspections != null)
+                result = Result.Success;
+                // A blank or single space code skips the lookup and returns Success; that is not
+                // counted as no data found, so DeleteGridRows refuses the delete.
+                if (deletedresultcode != null && deletedresultcode.Length > 0
+                    && (deletedresultcode.CompareTo(" ") != 0))
                 {
-                    DBOperativeCollection fromClause = new DBOperativeCollection();
-                    DBOperativeCollection whereClause = new DBOperativeCollection();
-                    if (fromClause != null && whereClause != null)
+                    IInspectionCollection resultInspections = (IInspectionCollection)NewComponent("Welririx.CDR.Building.InspectionCollection");
+                    if (resultInspections != null)
                     {
-                        fromClause.Add(new IDOperative("CDR.Building", "BLDGINSP"));
-                        // Single quotes are doubled before the code is placed inside the quoted
-                        // SQL literal.
-                        whereClause.Add(new IDOpFreeForm(" BLDGINSP.RESULT = '" + deletedresultcode.Replace("'", "''") + "'"));
-                        result = resultInspections.Load(fromClause, whereClause);
+                        DBOperativeCollection fromClause = new DBOperativeCollection();
+                        DBOperativeCollection whereClause = new DBOperativeCollection();
+                        if (fromClause != null && whereClause != null)
+                        {
+                            fromClause.Add(new IDOperative("CDR.Building", "BLDGINSP"));
+                            // Single quotes are doubled before the code is placed inside the quoted
+                            // SQL literal.
+                            whereClause.Add(new IDOpFreeForm(" BLDGINSP.RESULT = '" + deletedresultcode.Replace("'", "''") + "'"));
+                            result = resultInspections.Load(fromClause, whereClause);
+                        }
                     }
+                }
+                if (!result.IsNoDataFound)
+                {
+                    break;
                 }
             }
 
@@ -415,7 +423,7 @@ namespace Welririx.CDR.Building
                             newCode.Code = ((IInspectionResultGroupLink)resultLink).InspectionResult.Code;
                             // Each linked code is loaded in full by key; codes that are not found
                             // are skipped.
-                            result += newCode.LoadByKey();
+                            result = newCode.LoadByKey();
                             if (result.IsSuccess && !result.IsNoDataFound)
                             {
                                 // A code linked through several groups is added only once.

@@ -112,6 +112,8 @@ INSERT INTO BLDGINSP (APBLDGINSPKEY, INSPTYPEKEY, RESULT, INSPECTEDBY, RESULTBY)
         [Fact]
         public void PopupSearchesWithinTheGroupsClearsSelectsAndCloses()
         {
+            // A group's first link names a code that is no longer in the code table.
+            db.Exec("UPDATE BLDGINSPRESULTGROUPLINK SET LINKKEY = LINKKEY + 10; INSERT INTO BLDGINSPRESULTGROUPLINK VALUES (2, 2, 'GONE');");
             VisualApplet group = OpenGroup(2, 3);
             group.SetControlValue("ebInspResult", "OR");
             GridState grid = new GridState("gInspResult") { Bind = "InspectionResults" };
@@ -136,7 +138,7 @@ INSERT INTO BLDGINSP (APBLDGINSPKEY, INSPTYPEKEY, RESULT, INSPECTEDBY, RESULTBY)
         {
             GridState grid = new GridState("gInspResult") { Bind = "InspectionResults" };
             VisualApplet popup = OpenPopup(OpenGroup(2, 3), grid);
-            grid.DeletedKeys.Add("CORR");
+            grid.DeletedKeys.AddRange(new[] { "NOACC", "CORR" });
             popup.CallMethod("DeleteGridRows", grid);
             Assert.Equal("The result code cannot be deleted because it is currently in use.", popup.Messages.Single());
             Assert.Equal("APPR,CORR,NOACC", Codes(grid));
