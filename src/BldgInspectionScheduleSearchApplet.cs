@@ -83,9 +83,13 @@ namespace Welririx.CDR.Building
 			{
 				DBOperativeCollection oWheres = new DBOperativeCollection();
 				oWheres.Add(new IDOperativeByCommonID("CDR.Building", "Inspection.BuildingApplication.BuildingApplicationKey", ComparisonOperator.EQUALTO, iKey));
-				// Matches only inspections whose result code is a single space, so inspections
-				// that already have a result are left out.
-				oWheres.Add(new IDOperativeByCommonID("CDR.Building", "Inspection.InspectionResult.Code", ComparisonOperator.EQUALTO, " "));
+				// Matches only inspections with no result code (missing, empty or a single space),
+				// as the search does, so inspections that already have a result are left out.
+				DBOperativeCollection oNoResult = new DBOperativeCollection();
+				oNoResult.Add(new IDOperativeByCommonID("CDR.Building", "Inspection.InspectionResult.Code", ComparisonOperator.IS));
+				oNoResult.Add(new IDOperativeByCommonID("CDR.Building", "Inspection.InspectionResult.Code", ComparisonOperator.EQUALTO, ""));
+				oNoResult.Add(new IDOperativeByCommonID("CDR.Building", "Inspection.InspectionResult.Code", ComparisonOperator.EQUALTO, " "));
+				oWheres.Add(new IDOpNestCollection(oNoResult, Concatinator.OR, Concatinator.STANDARD));
                         
 				// Filters by assigned employee only when the user's employee ID is not a single
 				// space.

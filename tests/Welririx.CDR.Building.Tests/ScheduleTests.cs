@@ -195,12 +195,12 @@ INSERT INTO BLDGINSP (APBLDGINSPKEY, INSPTYPEKEY, APBLDGKEY, SCHEDDTTM, SCHEDBY,
         [Fact]
         public void TemplateSetupAndApplicationKeyPickTheLayoutAndNarrowTheSearch()
         {
-            db.Exec("UPDATE CDRTEMPLATESETUP SET PROPERTYOPTION = 1");
+            db.Exec("UPDATE CDRTEMPLATESETUP SET PROPERTYOPTION = 1; INSERT INTO BLDGINSP (APBLDGINSPKEY, INSPTYPEKEY, APBLDGKEY, ASSIGNEDTO, RESULT) VALUES (7, 3, 3, 'INSP1', NULL);");
             VisualApplet search = Launch("INSP1", 3, true);
             Assert.Equal("~/Building/BldgInspectionScheduleSearchParcel.ascx", ((Welririx.Search.SearchApplet)search).SearchControl);
             Assert.Equal("~/Search.aspx", search.Windows.Single(w => w.Modal).Url);
             search.CallMethod("PerformSearch");
-            Assert.Equal("4", Keys(search));
+            Assert.Equal("4,7", Keys(search));
         }
     }
 }
