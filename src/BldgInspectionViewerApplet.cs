@@ -1979,6 +1979,12 @@ namespace Welririx.CDR.Building
                resCT += Page.AddCommand(new CmdSetControlAttribute(GetDecoratedName("ebBuildingArea"), "Required", false));
                resCT += Page.AddCommand(new CmdSetControlAttribute(GetDecoratedName("ebBuildingArea"), "Visible", true));
 
+               resCT += Page.AddCommand(new CmdSetControlAttribute(GetDecoratedName("ebWorkType"), "Required", false));
+               resCT += Page.AddCommand(new CmdSetControlAttribute(GetDecoratedName("ebWorkType"), "Visible", true));
+
+               resCT += Page.AddCommand(new CmdSetControlAttribute(GetDecoratedName("ebWorkTypeDesc"), "Required", false));
+               resCT += Page.AddCommand(new CmdSetControlAttribute(GetDecoratedName("ebWorkTypeDesc"), "Visible", true));
+
                resCT += Page.AddCommand(new CmdSetControlAttribute(GetDecoratedName("ebApplicationName"), "Required", false));
                resCT += Page.AddCommand(new CmdSetControlAttribute(GetDecoratedName("ebApplicationName"), "Visible", true));
 
