@@ -491,7 +491,7 @@ namespace Welririx.CDR.Building
 		#region Tab Methods
 
 		/// <summary>
-		/// Method for tpgApplViewer9 (Application Details) tab.
+		/// Method for tpgApplViewer8 (Application Details) tab.
 		/// </summary>
 		/// <param name="keys">An array of strings that show the path of tab's location</param>
 		/// <returns></returns>
@@ -512,7 +512,7 @@ namespace Welririx.CDR.Building
 		}
 
 		/// <summary>
-		/// Method for tpgApplViewer8 (Inspection Details) tab.
+		/// Method for tpgApplViewer9 (Inspection Details) tab.
 		/// </summary>
 		/// <param name="keys">An array of strings that show the path of tab's location</param>
 		/// <returns></returns>
