@@ -255,8 +255,8 @@ namespace Welririx.CDR.Building
 				// Otherwise the first condition is pointed at InspectionType.Code; the cast gives
 				// null, and the next line throws, if that first entry is not an
 				// IDOperativeByCommonID.
-				IDOperativeByCommonID buildingAppl = wheres[0] as IDOperativeByCommonID;
-				buildingAppl.QualifiedCommonID = "InspectionType.Code";
+				IDOperativeByCommonID codeCondition = wheres[0] as IDOperativeByCommonID;
+				codeCondition.QualifiedCommonID = "InspectionType.Code";
 			}
 
 			if( wheres != null )
@@ -272,25 +272,25 @@ namespace Welririx.CDR.Building
 				}
 				
 
-				// The alpha should be hidden and controlled in the applet, switch will 
+				// The effective-only box should be hidden and controlled in the applet, switch will 
 				// increase the inspection types.
-				String alpha = GetDecoratedName("ckEffectiveOnly");
+				String effectiveOnlyId = GetDecoratedName("ckEffectiveOnly");
 
 				//ckEffectiveOnly == null means no search box to control.
-				if( alpha == null || (bool)GetControlValue(alpha) )
+				if( effectiveOnlyId == null || (bool)GetControlValue(effectiveOnlyId) )
 				{
 					String componentName = "CDR.Building";
-					String bandMeisterName = "InspectionType";
+					String inspectionTypeName = "InspectionType";
 						
-					DBOperativeCollection inner1 = new DBOperativeCollection();
-					inner1.Add( new IDOperativeByCommonID(componentName, bandMeisterName + ".EffectiveDate", ComparisonOperator.IS, "null") );
-					inner1.Add( new IDOperativeByCommonID(componentName, bandMeisterName + ".EffectiveDate", ComparisonOperator.LESSTHANEQUAL, ServerApplication.GetDateToday() ));
-					wheres.Add( new IDOpNestCollection(inner1, Concatinator.OR, Concatinator.STANDARD ) );
+					DBOperativeCollection effectiveDates = new DBOperativeCollection();
+					effectiveDates.Add( new IDOperativeByCommonID(componentName, inspectionTypeName + ".EffectiveDate", ComparisonOperator.IS, "null") );
+					effectiveDates.Add( new IDOperativeByCommonID(componentName, inspectionTypeName + ".EffectiveDate", ComparisonOperator.LESSTHANEQUAL, ServerApplication.GetDateToday() ));
+					wheres.Add( new IDOpNestCollection(effectiveDates, Concatinator.OR, Concatinator.STANDARD ) );
 
-					DBOperativeCollection inner2 = new DBOperativeCollection();
-					inner2.Add( new IDOperativeByCommonID(componentName, bandMeisterName + ".ExpireDate", ComparisonOperator.IS, "null") );
-					inner2.Add( new IDOperativeByCommonID(componentName, bandMeisterName + ".ExpireDate", ComparisonOperator.GREATERTHAN, ServerApplication.GetDateToday() ));
-					wheres.Add( new IDOpNestCollection(inner2, Concatinator.OR, Concatinator.STANDARD ) );
+					DBOperativeCollection expireDates = new DBOperativeCollection();
+					expireDates.Add( new IDOperativeByCommonID(componentName, inspectionTypeName + ".ExpireDate", ComparisonOperator.IS, "null") );
+					expireDates.Add( new IDOperativeByCommonID(componentName, inspectionTypeName + ".ExpireDate", ComparisonOperator.GREATERTHAN, ServerApplication.GetDateToday() ));
+					wheres.Add( new IDOpNestCollection(expireDates, Concatinator.OR, Concatinator.STANDARD ) );
 				}	
 
 				
