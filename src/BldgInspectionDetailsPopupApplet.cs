@@ -112,26 +112,25 @@ namespace Welririx.CDR.Building
         public override Result InitView(object oInsp)
         {
             Result result = Result.Success;
-            IInspection oInsp1 = (IInspection)oInsp;
+            IInspection inspection = (IInspection)oInsp;
 
             try
             {
                 // The inspection is registered first so it stays available to the popup under
                 // m_INSPECTION.
-                this.CompList.Add((IComponent)(IInspection)oInsp, m_INSPECTION);
-                IInspectionDetailType oInsptDtl = (IInspectionDetailType)this.CompList.GetByID(m_DETAIL);
+                this.CompList.Add(inspection, m_INSPECTION);
                 
                 IInspectionDetailType idt = (IInspectionDetailType)CompList.GetByID(m_DETAIL);
                 if (idt != null)
                 {
                     // Copies the inspection's type key onto the detail type so the later query
                     // filters by that inspection's application type.
-                    idt.InspectionType.InspectionTypeKey = oInsp1.InspectionType.InspectionTypeKey;
+                    idt.InspectionType.InspectionTypeKey = inspection.InspectionType.InspectionTypeKey;
                 }
                 // The application status code is stored for LoadInspectionDetailType; with
                 // RestrictResults on, rows are kept only if the user has the Add right for this
                 // status.
-                SaveStateValue("StatusCode", oInsp1.BuildingApplication.BuildingApplicationStatus.Code);
+                SaveStateValue("StatusCode", inspection.BuildingApplication.BuildingApplicationStatus.Code);
                 result = OpenModalWindow(PageUrl, 625, 296, POPUPTITLE);
             }
             catch (Exception ex)
@@ -204,14 +203,14 @@ namespace Welririx.CDR.Building
 
             if (InsDetailTypesGrdState.SelectedRows.Count > 0)
             {
-                string space = ((object)(InsDetailTypesGrdState.SelectedRows[0].Cells["InspectionDetailType.ClassName"].Value)).ToString();
-                if (space.Length > 0)
+                string className = InsDetailTypesGrdState.SelectedRows[0].Cells["InspectionDetailType.ClassName"].Value.ToString();
+                if (className.Length > 0)
                 {
                     // Splits at the last dot, e.g. "A.B.C" becomes namespace "A.B" and class "C".
                     // A non-empty name with no dot would make LastIndexOf return -1 and Substring
                     // throw.
-                    key[0] = space.Substring(0, space.LastIndexOf("."));
-                    key[1] = space.Substring(space.LastIndexOf(".") + 1);
+                    key[0] = className.Substring(0, className.LastIndexOf("."));
+                    key[1] = className.Substring(className.LastIndexOf(".") + 1);
                 }
                 key[2] = InsDetailTypesGrdState.SelectedKey;
             }
