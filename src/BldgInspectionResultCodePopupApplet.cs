@@ -41,7 +41,7 @@ namespace Welririx.CDR.Building
             {
                 // Keyed by the context instance ID so that two open popups never share the same
                 // source entry.
-                return ((Context)VContext).InstanceId + "_SOURCE";
+                return VContext.InstanceId + "_SOURCE";
             }
         }
 
@@ -275,7 +275,7 @@ namespace Welririx.CDR.Building
         {
             Result result = Result.Success;
             IDictionaryEnumerator ide;
-            ide = ((Context)this.VContext).ControlValues.GetEnumerator();
+            ide = this.VContext.ControlValues.GetEnumerator();
             ArrayList values = new ArrayList();
 
             while (ide.MoveNext())
@@ -286,13 +286,13 @@ namespace Welririx.CDR.Building
                     values.Add(ide.Key.ToString());
                 }
             }
-            foreach (object control in values)
+            foreach (string control in values)
             {
-                if (((string)control).Length > 0)
+                if (control.Length > 0)
                 {
                     // The result is overwritten on each pass, so the first failure stops the loop
                     // and is returned.
-                    result = SetControlValue((string)control, "");
+                    result = SetControlValue(control, "");
                 }
                 if (!result.IsSuccess)
                 {
@@ -379,7 +379,6 @@ namespace Welririx.CDR.Building
                     {
                         DBOperativeCollection filtergroupname = new DBOperativeCollection();
                         IInspectionResultGroupLinkCollection inspResultGrpColllist = (IInspectionResultGroupLinkCollection)NewComponent("Welririx.CDR.Building.InspectionResultGroupLinkCollection", CurrentUser);
-                        filtergroupname = new DBOperativeCollection();
                         foreach (IFilterGroup filGroup in filterGroups)
                         {
                             filtergroupname.Add(new IDOperativeByCommonID("CDR.Building", inspResultGrplink + ".FilterGroup.Name", ComparisonOperator.Equals, filGroup.Name));
@@ -420,7 +419,7 @@ namespace Welririx.CDR.Building
                         foreach (IInspectionResultGroupLink resultLink in inspResultGrpColllist)
                         {
                             newCode = (IInspectionResult)NewComponent("Welririx.CDR.Building.InspectionResult", CurrentUser);
-                            newCode.Code = ((IInspectionResultGroupLink)resultLink).InspectionResult.Code;
+                            newCode.Code = resultLink.InspectionResult.Code;
                             // Each linked code is loaded in full by key; codes that are not found
                             // are skipped.
                             result = newCode.LoadByKey();
