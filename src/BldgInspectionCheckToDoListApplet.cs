@@ -43,7 +43,6 @@ namespace Welririx.CDR.Building
 		protected override Result SetDefaultValues()
 		{
 			Result result = Result.Success;
-			Result returnResult;
 			try
 			{
 				result = base.SetDefaultValues();
@@ -56,18 +55,16 @@ namespace Welririx.CDR.Building
 						if (inspection != null)
 						{
 							inspection.AssignedTo.EmployeeID = base.CurrentUser.Employee.EmployeeID;
-							base.CompList.Add(inspection, "Inspection");
+							base.CompList.Add(inspection, m_INSP);
 						}
 					}
 				}
-				returnResult = result;
 			}
 			catch (Exception ex)
 			{
 				base.OpenErrorBox(ex);
-				returnResult = result;
 			}
-			return returnResult;
+			return result;
 		}
 
 		/// <summary>
@@ -146,11 +143,10 @@ namespace Welririx.CDR.Building
 		/// </summary>
 		public Result InitializeToDoListGrid(Grid grid, IAccessUser user, StringDictionary parameters)
 		{
-			Grid toDoGrid = grid;
-			toDoGrid.Columns.Clear();
-			toDoGrid.UseBindForId = true;
-			toDoGrid.MultiSelect = false;
-			toDoGrid.SortColumn = "SCHEDDTTM";
+			grid.Columns.Clear();
+			grid.UseBindForId = true;
+			grid.MultiSelect = false;
+			grid.SortColumn = "SCHEDDTTM";
 			// Saved so a later reload can find this grid and inspector when no grid id was stored.
 			base.SaveStateValue("GridID", grid.ID);
 			string employeeID = user.Employee.EmployeeID;
@@ -163,39 +159,39 @@ namespace Welririx.CDR.Building
 			gridColumn.DecimalPlaces = 0;
 			gridColumn.Moniker = "Welririx.CDR.Building.Inspection";
 			gridColumn.Zoom = "Welririx.CDR.Building.BldgInspectionViewerApplet";
-			toDoGrid.Columns.Add(gridColumn);
+			grid.Columns.Add(gridColumn);
 			gridColumn = new GridColumn("ADDRKEY", "Address", "Inspection.BuildingApplication.Address");
 			gridColumn.SourceMoniker = "Welririx.Property.AddressColumnsApplet";
 			gridColumn.SourceMode = "Compact";
 			gridColumn.Moniker = "Welririx.CDR.Building.Inspection";
-			toDoGrid.Columns.Add(gridColumn);
+			grid.Columns.Add(gridColumn);
 			gridColumn = new GridColumn("LOC", "Location", "Inspection.Location");
 			gridColumn.Moniker = "Welririx.CDR.Building.Inspection";
-			toDoGrid.Columns.Add(gridColumn);
+			grid.Columns.Add(gridColumn);
 			gridColumn = new GridColumn("INSPTYPE", "Inspection Type", "Inspection.InspectionType.Code");
 			gridColumn.Moniker = "Welririx.CDR.Building.Inspection";
-			toDoGrid.Columns.Add(gridColumn);
+			grid.Columns.Add(gridColumn);
 			gridColumn = new GridColumn("TYPENO", "Inspection Type #", "Inspection.InspectionTypeNumber");
 			gridColumn.Moniker = "Welririx.CDR.Building.Inspection";
-			toDoGrid.Columns.Add(gridColumn);
+			grid.Columns.Add(gridColumn);
 			gridColumn = new GridColumn("SCHEDDTTM", "Scheduled On", "Inspection.ScheduledDateTime");
 			gridColumn.Moniker = "Welririx.CDR.Building.Inspection";
-			toDoGrid.Columns.Add(gridColumn);
+			grid.Columns.Add(gridColumn);
 			gridColumn = new GridColumn("APNO", "A/P #", "Inspection.BuildingApplication.ApplicationNumber");
 			gridColumn.ZoomColumn = "APBLDGKEY";
 			gridColumn.Zoom = "Welririx.CDR.Building.BldgApplicationViewerApplet";
 			gridColumn.Moniker = "Welririx.CDR.Building.Inspection";
 			gridColumn.Width = 100;
-			toDoGrid.Columns.Add(gridColumn);
+			grid.Columns.Add(gridColumn);
 			gridColumn = new GridColumn("APTYPE", "Application Type", "Inspection.BuildingApplication.ApplicationType.ApplicationType");
 			gridColumn.Moniker = "Welririx.CDR.Building.Inspection";
-			toDoGrid.Columns.Add(gridColumn);
+			grid.Columns.Add(gridColumn);
 			gridColumn = new GridColumn("APBLDGKEY", "", "Inspection.BuildingApplication.BuildingApplicationKey");
 			gridColumn.HideAlways = true;
 			gridColumn.Moniker = "Welririx.CDR.Building.Inspection";
-			toDoGrid.Columns.Add(gridColumn);
-			toDoGrid.KeyColumn = "APBLDGINSPKEY";
-			toDoGrid.AddData(table);
+			grid.Columns.Add(gridColumn);
+			grid.KeyColumn = "APBLDGINSPKEY";
+			grid.AddData(table);
 			return Result.Success;
 		}
 
@@ -216,7 +212,6 @@ namespace Welririx.CDR.Building
 		public Result ReloadInspection()
 		{
 			Result result = Result.Success;
-			Result returnResult;
 			try
 			{
 				object inspectorValue = base.GetControlValue("ebInspector");
@@ -226,14 +221,12 @@ namespace Welririx.CDR.Building
 					sEmployeeID = inspectorValue.ToString();
 				}
 				result = this.LoadNotResolvedInspection(sEmployeeID);
-				returnResult = result;
 			}
 			catch (Exception ex)
 			{
 				base.OpenErrorBox(ex);
-				returnResult = result;
 			}
-			return returnResult;
+			return result;
 		}
 
 		/// <summary>
@@ -259,7 +252,6 @@ namespace Welririx.CDR.Building
 		private Result LoadNotResolvedInspection(string sEmployeeID)
 		{
 			Result result = Result.Success;
-			Result returnResult;
 			try
 			{
 				// In the view page the live grid control is refilled; otherwise only its saved
@@ -282,20 +274,17 @@ namespace Welririx.CDR.Building
 						result = this.LoadDataTableToGridState(table, this.m_DispGridId);
 					}
 				}
-				returnResult = result;
 			}
 			catch (Exception ex)
 			{
 				base.OpenErrorBox(ex);
-				returnResult = result;
 			}
-			return returnResult;
+			return result;
 		}
 
 		private Result LoadDataTableToGrid(DataTablePager table, string sGridName)
 		{
 			Result result = Result.Success;
-			Result returnResult;
 			try
 			{
 				Grid grid = (Grid)base.FindControl(sGridName);
@@ -307,20 +296,17 @@ namespace Welririx.CDR.Building
 				{
 					result = new Result(32004L, ResultSeverity.Error, "Invalid data table or grid found while loading search results.");
 				}
-				returnResult = result;
 			}
 			catch (Exception ex)
 			{
 				base.OpenErrorBox(ex);
-				returnResult = result;
 			}
-			return returnResult;
+			return result;
 		}
 
 		private Result LoadDataTableToGridState(DataTablePager table, string sGridName)
 		{
 			Result result = Result.Success;
-			Result returnResult;
 			try
 			{
 				if (sGridName == null)
@@ -337,14 +323,12 @@ namespace Welririx.CDR.Building
 				{
 					result = new Result(32004L, ResultSeverity.Error, "Invalid data table or grid found while loading search results.");
 				}
-				returnResult = result;
 			}
 			catch (Exception ex)
 			{
 				base.OpenErrorBox(ex);
-				returnResult = result;
 			}
-			return returnResult;
+			return result;
 		}
 
 		/// <summary>
@@ -376,7 +360,7 @@ namespace Welririx.CDR.Building
 				whereClause.Add(new IDOperativeByCommonID("CDR.Building", "Inspection.InspectionResult", ComparisonOperator.Equal, " "));
 				DBOperativeCollection expiryFilter = new DBOperativeCollection();
 				expiryFilter.Add<IInspection>((IInspection x) => x.BuildingApplication.ExpireDateTime > ServerApplication.GetDateToday());
-				expiryFilter.Add<IInspection>((IInspection x) => x.BuildingApplication.ExpireDateTime == default(DateTime?));
+				expiryFilter.Add<IInspection>((IInspection x) => x.BuildingApplication.ExpireDateTime == null);
 				// The two expiry tests are ORed with each other and ANDed to the rest: the permit
 				// either expires after today or has no expiry date.
 				whereClause.Add(new IDOpNestCollection(expiryFilter, Concatinator.Or, Concatinator.And));

@@ -34,7 +34,6 @@ namespace Welririx.CDR.Building
 		public override Result InitView(object oKey)
 		{
 			Result result = Result.Success;
-			Result returnResult;
 			try
 			{
 				string sKey = oKey.ToString();
@@ -42,13 +41,13 @@ namespace Welririx.CDR.Building
 				IInspectionDetailLogCollection inspectionDetailLogCollection = base.NewComponent("Welririx.CDR.Building.InspectionDetailLogCollection") as IInspectionDetailLogCollection;
 				if (inspectionDetail != null && inspectionDetailLogCollection != null)
 				{
-					base.CompList.Add(inspectionDetail, "Detail");
-					base.CompList.Add(inspectionDetailLogCollection, "DetailLog");
+					base.CompList.Add(inspectionDetail, m_DETAIL);
+					base.CompList.Add(inspectionDetailLogCollection, m_DETAILLOG);
 					if (sKey.Length > 0)
 					{
 						inspectionDetail.InspectionDetailKey = int.Parse(sKey);
 						inspectionDetailLogCollection.InspectionDetail = int.Parse(sKey);
-						result = ((IComponent)inspectionDetail).LoadByKey();
+						result = inspectionDetail.LoadByKey();
 						if (result.IsSuccess)
 						{
 							// Log entries are loaded only when the detail itself loaded.
@@ -58,14 +57,12 @@ namespace Welririx.CDR.Building
 					// Opened even when loading failed, so the popup may show empty data.
 					base.OpenWindow(base.PagePath + "/BldgInspectionDetailLog.aspx", 673, 536);
 				}
-				returnResult = result;
 			}
 			catch (Exception ex)
 			{
 				base.OpenErrorBox(ex);
-				returnResult = result;
 			}
-			return returnResult;
+			return result;
 		}
 	}
 }
