@@ -111,7 +111,7 @@ namespace Welririx.CDR.Building
 		{
 			Result result = Result.Success;
 			string weekAssignedDaily = "InspectionAssignedDailyType";
-			string inspResultCode = "InspectionAssignedDailyDesc";
+			string itemDescription = "InspectionAssignedDailyDesc";
 			DetailCalendarItem weekAssignedItem;
 
 			if (oEmployeeIds.Length > 0)
@@ -152,13 +152,13 @@ namespace Welririx.CDR.Building
 						{
 							// This will produce: "[ApplicationName] - [InspType]" as the text displayed in the calendar detail
 							weekAssignedDaily = "InspectionAssignedDailyType";
-							inspResultCode = "InspectionAssignedDailyDesc";
+							itemDescription = "InspectionAssignedDailyDesc";
 							this.LoadLocalString(ref weekAssignedDaily, weekAssignedDaily);
-							this.LoadLocalString(ref inspResultCode, inspResultCode, inspection.InspectionType.Code);
+							this.LoadLocalString(ref itemDescription, itemDescription, inspection.InspectionType.Code);
 							// The inspection key string becomes the item key, and it is parsed
 							// back with int.Parse in OnZoom and OnRescheduleItem. An inspection
 							// has the same start and end, so each item is a point in time.
-							weekAssignedItem = new DetailCalendarItem(inspection.InspectionKey.ToString(), inspection.ScheduledDateTime, inspection.ScheduledDateTime, weekAssignedDaily, inspection.AssignedTo.EmployeeID, inspResultCode, inspection);
+							weekAssignedItem = new DetailCalendarItem(inspection.InspectionKey.ToString(), inspection.ScheduledDateTime, inspection.ScheduledDateTime, weekAssignedDaily, inspection.AssignedTo.EmployeeID, itemDescription, inspection);
 							oItems.Add(weekAssignedItem);
 						}
 						// Set the additional rights so that the user can drag and drop items in the calendar.
@@ -234,13 +234,13 @@ namespace Welririx.CDR.Building
                         {
                             // This will produce: "[ApplicationName] - [InspType]" as the text displayed in the calendar detail
                             string weekAssignedDaily = "InspectionAssignedDailyType";
-                            string inspResultCode = "InspectionAssignedDailyDesc";
+                            string itemDescription = "InspectionAssignedDailyDesc";
                             this.LoadLocalString(ref weekAssignedDaily, weekAssignedDaily);
-                            this.LoadLocalString(ref inspResultCode, inspResultCode, inspection.InspectionType.Code);
+                            this.LoadLocalString(ref itemDescription, itemDescription, inspection.InspectionType.Code);
                             // The caller's collection receives a fresh item built from the saved
                             // values, so the moved item is shown at its new slot and stays
                             // draggable.
-                            DetailCalendarItem weekAssignedItem = new DetailCalendarItem(inspection.InspectionKey.ToString(), inspection.ScheduledDateTime, inspection.ScheduledDateTime, weekAssignedDaily, inspection.AssignedTo.EmployeeID, inspResultCode, inspection);
+                            DetailCalendarItem weekAssignedItem = new DetailCalendarItem(inspection.InspectionKey.ToString(), inspection.ScheduledDateTime, inspection.ScheduledDateTime, weekAssignedDaily, inspection.AssignedTo.EmployeeID, itemDescription, inspection);
                             weekAssignedItem.CanReschedule = true;
                             items.Add(weekAssignedItem);
                         }
