@@ -53,7 +53,7 @@ namespace Welririx.CDR.Building
 		{    
             ebApplicationNumber.TextChanged += new System.EventHandler(this.ebApplicationNumber_TextChanged);
             ebInspectionType.TextChanged += new System.EventHandler(this.ebInspectionType_TextChanged);
-			this.ebCallDateTime.TextChanged += new System.EventHandler(this.EditBox2_TextChanged);
+			this.ebCallDateTime.TextChanged += new System.EventHandler(this.ebCallDateTime_TextChanged);
 			this.ebTimePreference.TextChanged += new System.EventHandler(this.ebTimePreference_TextChanged);
             this.Applet = "Welririx.CDR.Building.CreateBldgInspectionApplet";
             this.HeaderTitle = "Create Building Inspection";
@@ -69,11 +69,7 @@ namespace Welririx.CDR.Building
 		{
 		}
 
-		/// <summary>
-		/// This is wired to ebCallDateTime.TextChanged, so it must stay as long as that hookup
-		/// exists.
-		/// </summary>
-		private void EditBox2_TextChanged(object sender, System.EventArgs e)
+		private void ebCallDateTime_TextChanged(object sender, System.EventArgs e)
 		{
 		}
 
