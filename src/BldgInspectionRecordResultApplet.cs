@@ -163,8 +163,7 @@ namespace Welririx.CDR.Building
 		#region Remote State
 		protected override Result RetrieveStateSettings()
 		{
-			Result result = base.RetrieveStateSettings();
-			return result;
+			return base.RetrieveStateSettings();
 		}
 		
 		protected override void SaveStateSettings(bool final)
@@ -312,8 +311,7 @@ namespace Welririx.CDR.Building
 			GridState gridstate = (GridState)this.GetControlValueContaining("gBldgInspections");
 			if (gridstate != null)
 			{
-				string name = gridstate.ID;
-				VContext.Session[GridName] = name;
+				VContext.Session[GridName] = gridstate.ID;
 				// The zoom column names the key field the viewer uses when moving between grid
 				// rows.
 				VContext.Session[ZoomColumn] = "Inspection.InspectionKey";	
@@ -408,8 +406,7 @@ namespace Welririx.CDR.Building
 		{
 			Result result = Result.Success;
 
-			string CurrentPage = "";
-			CurrentPage = (string)GetStateValue("CurrentPage");
+			string CurrentPage = (string)GetStateValue("CurrentPage");
 
 			// CurrentPage records which window of this applet is being loaded, since the same
 			// applet serves the result page and its re-inspection popup.
@@ -706,8 +703,8 @@ namespace Welririx.CDR.Building
 		{
 			// Assumes UPDATED was set by SetDefaultValues; the flag tells the opener whether to
 			// refresh.
-			bool result = (bool)GetStateValue(UPDATED);
-			return  CloseModalView(result );
+			bool bUpdated = (bool)GetStateValue(UPDATED);
+			return  CloseModalView(bUpdated );
 		}
 
 		public Result OnReInspectionOkay()
@@ -885,7 +882,7 @@ namespace Welririx.CDR.Building
 					if(bIsValidated)
 					{
 						// The result is always recorded as made by the signed-in user's employee.
-						oInspection.ResultBy.EmployeeID = ((IAccessUser)CurrentUser).Employee.EmployeeID;
+						oInspection.ResultBy.EmployeeID = CurrentUser.Employee.EmployeeID;
 						//check for assigned user, is null or blank is okay just not an inspector
 						if(oInspection.InspectedBy.EmployeeID!= null &&
 							oInspection.InspectedBy.EmployeeID.Length > 0 &&
@@ -1649,8 +1646,8 @@ namespace Welririx.CDR.Building
 				string sApplicationType = oInspection.InspectionType.ApplicationType.ApplicationType;
 				string sInspectionType = oInspection.InspectionType.Code;
 
-				string uri2 = "CDR/Building/Application Types/" + sApplicationType + "/Inspection/" + sInspectionType + "/Record Inspection Results/Record Inspection Results";
-				string uri3 = "CDR/Building/Status Codes/Inspection/Record Inspection Results/View/Status/" + oInspection.BuildingApplication.BuildingApplicationStatus.Code;
+				string sRecordResultAccPath = "CDR/Building/Application Types/" + sApplicationType + "/Inspection/" + sInspectionType + "/Record Inspection Results/Record Inspection Results";
+				string sStatusAccPath = "CDR/Building/Status Codes/Inspection/Record Inspection Results/View/Status/" + oInspection.BuildingApplication.BuildingApplicationStatus.Code;
 
 				// Tab access is recalculated only when the application/inspection type pair
 				// changes.
@@ -1662,14 +1659,14 @@ namespace Welririx.CDR.Building
 
 					// Saving needs the record-result right for the type and the view right for the
 					// application's status.
-					bool bDisable = !CurrentUser.HaveAccRight(uri2, uri3);
+					bool bDisable = !CurrentUser.HaveAccRight(sRecordResultAccPath, sStatusAccPath);
 					DisableSaveButton(bDisable);
 				}
 				else if (cameFromNextPrevious)
 				{
 					// Same type reached by next or previous keeps the tab settings; the save
 					// buttons follow the rights for the new inspection's application status.
-					DisableSaveButton(!CurrentUser.HaveAccRight(uri2, uri3));
+					DisableSaveButton(!CurrentUser.HaveAccRight(sRecordResultAccPath, sStatusAccPath));
 				}
 			}
 			return result;
@@ -1701,35 +1698,35 @@ namespace Welririx.CDR.Building
 			bool bHasAccess;
 			// Each tab needs its right under this type path and the matching status right; the
 			// tabs are shown or hidden on the client.
-			string uri4 = "CDR/Building/Application Types/" + apType + "/Inspection/" + inspType + "/Record Inspection Results/";
+			string sTabAccPathBase = "CDR/Building/Application Types/" + apType + "/Inspection/" + inspType + "/Record Inspection Results/";
 
 			//Inspecton Details Tab
-			bHasAccess = CurrentUser.HaveAccRight(uri4 + "View Inspection Details/View Inspection Details",
+			bHasAccess = CurrentUser.HaveAccRight(sTabAccPathBase + "View Inspection Details/View Inspection Details",
 				"CDR/Building/Status Codes/Inspection/Record Inspection Results/View Inspection Details/View/Status/" + oInspection.BuildingApplication.BuildingApplicationStatus.Code);
 			result += Page.AddCommand(new CmdShowTab("tpResultInfo", "tpgApplViewer9", bHasAccess));
 
 			//Application Details Tab
-			bHasAccess = CurrentUser.HaveAccRight(uri4 + "View Application Details/View Application Details",
+			bHasAccess = CurrentUser.HaveAccRight(sTabAccPathBase + "View Application Details/View Application Details",
 				"CDR/Building/Status Codes/Inspection/Record Inspection Results/View Application Details/View/Status/" + oInspection.BuildingApplication.BuildingApplicationStatus.Code);
 			result += Page.AddCommand(new CmdShowTab("tpResultInfo", "tpgApplViewer8", bHasAccess));
 
 			//Attachments Tab
-			bHasAccess = CurrentUser.HaveAccRight(uri4 + "View Attachments/View Attachments",
+			bHasAccess = CurrentUser.HaveAccRight(sTabAccPathBase + "View Attachments/View Attachments",
 				"CDR/Building/Status Codes/Inspection/Record Inspection Results/View Attachments/View/Status/" + oInspection.BuildingApplication.BuildingApplicationStatus.Code);
 			result += Page.AddCommand(new CmdShowTab("tpResultInfo", "tpgAttachments", bHasAccess));
 
 			//Conditions Tab
-			bHasAccess = CurrentUser.HaveAccRight(uri4 + "View Conditions/View Conditions",
+			bHasAccess = CurrentUser.HaveAccRight(sTabAccPathBase + "View Conditions/View Conditions",
 				"CDR/Building/Status Codes/Inspection/Record Inspection Results/View Conditions/View Conditions/View/Status/" + oInspection.BuildingApplication.BuildingApplicationStatus.Code);
 			result += Page.AddCommand(new CmdShowTab("tpResultInfo", "tpgConditions", bHasAccess));
 
 			//Log Tab
-			bHasAccess = CurrentUser.HaveAccRight(uri4 + "View Log/View Log",
+			bHasAccess = CurrentUser.HaveAccRight(sTabAccPathBase + "View Log/View Log",
 				"CDR/Building/Status Codes/Inspection/Record Inspection Results/View Log/View Log/View/Status/" + oInspection.BuildingApplication.BuildingApplicationStatus.Code);
 			result += Page.AddCommand(new CmdShowTab("tpResultInfo", "tpgLog", bHasAccess));
 
 			//Code Violations Tab
-			bHasAccess = CurrentUser.HaveAccRight(uri4 + "View Code Violations/View Code Violations",
+			bHasAccess = CurrentUser.HaveAccRight(sTabAccPathBase + "View Code Violations/View Code Violations",
 				"CDR/Building/Status Codes/Inspection/Record Inspection Results/View Code Violations/View Code Violations/View/Status/" + oInspection.BuildingApplication.BuildingApplicationStatus.Code);
 			result += Page.AddCommand(new CmdShowTab("tpResultInfo", "tpgCodeViolations", bHasAccess));
 
