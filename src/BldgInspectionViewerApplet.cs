@@ -980,13 +980,13 @@ namespace Welririx.CDR.Building
          // Matches a grid state by exact key, or by any key containing "_" plus the ID. The first
          // match wins, so a longer ID with the same suffix could be picked first. The type is
          // compared by full name. Returns null when nothing matches.
-         string sControlAdded = "_" + sGridID;
+         string sIdSuffix = "_" + sGridID;
 
          IDictionaryEnumerator oEnumer = VContext.ControlValues.GetEnumerator();
 
          while (oEnumer.MoveNext())
          {
-            if (oEnumer.Key.ToString() == sGridID || (oEnumer.Key.ToString().IndexOf(sControlAdded) != -1))
+            if (oEnumer.Key.ToString() == sGridID || (oEnumer.Key.ToString().IndexOf(sIdSuffix) != -1))
             {
                if (oEnumer.Value.GetType().FullName == "Welririx.UI.Web.Controls.GridState")
                {
@@ -1060,9 +1060,9 @@ namespace Welririx.CDR.Building
                   if (nAccessID != 0 && nAccessID != 1)
                   {
                      string strAccessPath = "";
-                     Result dtComplete = CurrentUser.GetAccPath(nAccessID, ref strAccessPath);
+                     Result accPathResult = CurrentUser.GetAccPath(nAccessID, ref strAccessPath);
 
-                     if (dtComplete.IsSuccess)
+                     if (accPathResult.IsSuccess)
                      {
                         // LastIndexOf returns -1 when the path has no slash, and Remove(-1, ...)
                         // would throw. This relies on access paths always containing a slash.
@@ -1110,9 +1110,9 @@ namespace Welririx.CDR.Building
                   if (nAccessID != 0 && nAccessID != 1)
                   {
                      string strAccessPath = "";
-                     Result dtComplete = CurrentUser.GetAccPath(nAccessID, ref strAccessPath);
+                     Result accPathResult = CurrentUser.GetAccPath(nAccessID, ref strAccessPath);
 
-                     if (dtComplete.IsSuccess)
+                     if (accPathResult.IsSuccess)
                      {
                         int position = strAccessPath.LastIndexOf("/");
                         strAccessPath = strAccessPath.Remove(position, strAccessPath.Length - position);
@@ -1183,24 +1183,24 @@ namespace Welririx.CDR.Building
          // throw.
          if (oAddInspDtlGridState != null && val.Length > 2 && val[2].ToString().Length > 0)
          {
-            bool needAdd = false;
-            int nPopInspKey = int.Parse(val[2].ToString());
+            bool alreadyAdded = false;
+            int nDetailTypeKey = int.Parse(val[2].ToString());
             IInspection oInspection = (IInspection)CompList.GetByID(m_INSP);
 
             //Creates the inspection details object if not added in ui. User could remove added inspection detail and enter back in again.
             foreach (IInspectionDetail oInspDtl in oInspection.InspectionDetails)
             {
-               if (oInspDtl.InspectionDetailType.InspectionDetailTypeKey == nPopInspKey)
+               if (oInspDtl.InspectionDetailType.InspectionDetailTypeKey == nDetailTypeKey)
                {
-                  needAdd = true;
+                  alreadyAdded = true;
                   break;
                }
             }
 
-            if (!needAdd)
+            if (!alreadyAdded)
             {
                IInspectionDetail oInspectionDetail = (IInspectionDetail)NewComponent(InspectionDetailMoniker);
-               oInspectionDetail.InspectionDetailType.InspectionDetailTypeKey = nPopInspKey;
+               oInspectionDetail.InspectionDetailType.InspectionDetailTypeKey = nDetailTypeKey;
                oInspectionDetail.Inspection.InspectionKey = oInspection.InspectionKey;
 
                // The detail is saved first and is added to the in-memory list and grid only on
@@ -1226,25 +1226,25 @@ namespace Welririx.CDR.Building
          // inspection detail popup.
          if (oAddAppDetailGridState != null && val.Length > 2 && val[2].ToString().Length > 0)
          {
-            bool needAdd = false;
+            bool alreadyAdded = false;
 
-            int nPopInspKey = int.Parse(val[2].ToString());
+            int nDetailTypeKey = int.Parse(val[2].ToString());
             IBuildingApplication oApp = ((IInspection)CompList.GetByID(m_INSP)).BuildingApplication;
 
             //Creates the application details object if not added in ui. User could remove added application detail and enter back in again.
-            foreach (IApplicationDetail oInspDtl in oApp.ApplicationDetails)
+            foreach (IApplicationDetail oAppDtl in oApp.ApplicationDetails)
             {
-               if (oInspDtl.ApplicationDetailType.ApplicationDetailTypeKey == nPopInspKey)
+               if (oAppDtl.ApplicationDetailType.ApplicationDetailTypeKey == nDetailTypeKey)
                {
-                  needAdd = true;
+                  alreadyAdded = true;
                   break;
                }
             }
 
-            if (!needAdd)
+            if (!alreadyAdded)
             {
                IApplicationDetail oApplicationDetail = (IApplicationDetail)NewComponent("Welririx.CDR.Building.ApplicationDetail");
-               oApplicationDetail.ApplicationDetailType.ApplicationDetailTypeKey = nPopInspKey;
+               oApplicationDetail.ApplicationDetailType.ApplicationDetailTypeKey = nDetailTypeKey;
                oApplicationDetail.BuildingApplication.BuildingApplicationKey = oApp.BuildingApplicationKey;
 
                result = oApplicationDetail.AddApplicationDetail();
@@ -2041,24 +2041,24 @@ namespace Welririx.CDR.Building
       {
          Result result = Result.Success;
 
-         IInspection inspec = (IInspection)CompList.GetByID( m_INSP );
+         IInspection oInspection = (IInspection)CompList.GetByID( m_INSP );
 
-         if( inspec != null )
+         if( oInspection != null )
          {
-            if( !inspec.BuildingApplication.IsLoaded )
-               inspec.BuildingApplication.LoadByKey();
+            if( !oInspection.BuildingApplication.IsLoaded )
+               oInspection.BuildingApplication.LoadByKey();
 
-            int assetKey = inspec.BuildingApplication.Asset.AssetKey;
+            int assetKey = oInspection.BuildingApplication.Asset.AssetKey;
 
             if( assetKey > 1 )
             {
                // Roadway assets are opened with their linear range. When both linear from and to
                // values are zero or less, the plain asset viewer is used. Asset keys must exceed
                // 1.
-               if( inspec.BuildingApplication.LinearFromFeet <= 0 && inspec.BuildingApplication.LinearToFeet <= 0 )
-                  result = CallChildApplet( "Welririx.AssetManagement.AssetInfoViewerApplet", null, inspec.BuildingApplication.Asset.AssetKey );
+               if( oInspection.BuildingApplication.LinearFromFeet <= 0 && oInspection.BuildingApplication.LinearToFeet <= 0 )
+                  result = CallChildApplet( "Welririx.AssetManagement.AssetInfoViewerApplet", null, oInspection.BuildingApplication.Asset.AssetKey );
                else
-                  result = CallChildApplet( "Welririx.AssetManagement.Roadway.RoadwayInfoViewerApplet", null, inspec.BuildingApplication.Asset.AssetKey, inspec.BuildingApplication.LinearFromFeet, inspec.BuildingApplication.LinearToFeet, true );
+                  result = CallChildApplet( "Welririx.AssetManagement.Roadway.RoadwayInfoViewerApplet", null, oInspection.BuildingApplication.Asset.AssetKey, oInspection.BuildingApplication.LinearFromFeet, oInspection.BuildingApplication.LinearToFeet, true );
             }
          }
 
@@ -2072,21 +2072,21 @@ namespace Welririx.CDR.Building
       {
          Result result = Result.Success;
 
-         // Get the status grid state so we can find the status key we want to process.
-         GridState status = GetControlValContaining<GridState>( HistoryGridKey );
-         status.Refresh( true );
+         // Get the history grid state so we can find the inspections selected to record.
+         GridState historyGridState = GetControlValContaining<GridState>( HistoryGridKey );
+         historyGridState.Refresh( true );
 
          // One selected inspection opens the single result applet, and several open the group
          // applet.
-         if( status.SelectedKeys != null && status.SelectedKeys.Length > 0 )
+         if( historyGridState.SelectedKeys != null && historyGridState.SelectedKeys.Length > 0 )
          {
-            if( status.SelectedKeys.Length == 1 )
+            if( historyGridState.SelectedKeys.Length == 1 )
             {
-               CallChildApplet( "Welririx.CDR.Building.BldgInspectionRecordResultApplet", new EventDelegate( this.ReloadInfoViewer ), status.SelectedKeys );
+               CallChildApplet( "Welririx.CDR.Building.BldgInspectionRecordResultApplet", new EventDelegate( this.ReloadInfoViewer ), historyGridState.SelectedKeys );
             }
             else
             {
-               CallChildApplet( "Welririx.CDR.Building.BldgInspectionRecordResultGroupApplet", new EventDelegate( this.ReloadInfoViewer ), status.SelectedKeys );
+               CallChildApplet( "Welririx.CDR.Building.BldgInspectionRecordResultGroupApplet", new EventDelegate( this.ReloadInfoViewer ), historyGridState.SelectedKeys );
             }
          }
          else
@@ -2104,7 +2104,7 @@ namespace Welririx.CDR.Building
          // values leave it untouched.
          if( values != null && values.Length > 0 && Convert.ToBoolean( values[ 0 ] ) )
          {
-            // Refresh the statuses grid state so the updated status is shown.
+            // Reload the inspections and refresh the history grid state so the recorded result is shown.
             IInspection inspection = CompList.GetById<IInspection>( m_INSP );
             result = inspection.BuildingApplication.Inspections.Load();
             if( result.IsSuccess )
@@ -2112,10 +2112,10 @@ namespace Welririx.CDR.Building
                //Refresh grid after load
                try
                {
-                  GridState status = GetControlValContaining<GridState>( HistoryGridKey );
-                  if( status != null )
+                  GridState historyGridState = GetControlValContaining<GridState>( HistoryGridKey );
+                  if( historyGridState != null )
                   {
-                     result = status.Refresh( true );
+                     result = historyGridState.Refresh( true );
                   }
                }
                catch( Exception exception )
@@ -2156,25 +2156,25 @@ namespace Welririx.CDR.Building
 
          if (!string.IsNullOrEmpty(strAppType.Trim()) && !string.IsNullOrEmpty(strInspType.Trim()) && !string.IsNullOrEmpty(strStatus.Trim()))
          {
-            bool blViewAppDetails;
+            bool blViewByType;
             bool blViewWithStatus;
 
-            blViewAppDetails = CurrentUser.HasAccess("CDR", "Building", "Application Types", strAppType, m_INSP, strInspType, "View Inspection", "View Attachments", "View Attachments");
-            blViewWithStatus = blViewAppDetails && CurrentUser.HasAccess("CDR", "Building", "Status Codes", m_INSP, "View Inspection", "View Attachments", "View", "Status", strStatus);
+            blViewByType = CurrentUser.HasAccess("CDR", "Building", "Application Types", strAppType, m_INSP, strInspType, "View Inspection", "View Attachments", "View Attachments");
+            blViewWithStatus = blViewByType && CurrentUser.HasAccess("CDR", "Building", "Status Codes", m_INSP, "View Inspection", "View Attachments", "View", "Status", strStatus);
 
 
-            bool blDeleteAppAttachments;
+            bool blDeleteByType;
             bool blDeleteWithStatus;
 
-            blDeleteAppAttachments = CurrentUser.HasAccess("CDR", "Building", "Application Types", strAppType, m_INSP, strInspType, "View Inspection", "View Attachments", "Delete");
-            blDeleteWithStatus = blDeleteAppAttachments && CurrentUser.HasAccess("CDR", "Building", "Status Codes", m_INSP, "View Inspection", "View Attachments", "Delete", "Status", strStatus);
+            blDeleteByType = CurrentUser.HasAccess("CDR", "Building", "Application Types", strAppType, m_INSP, strInspType, "View Inspection", "View Attachments", "Delete");
+            blDeleteWithStatus = blDeleteByType && CurrentUser.HasAccess("CDR", "Building", "Status Codes", m_INSP, "View Inspection", "View Attachments", "Delete", "Status", strStatus);
 
 
-            bool blAddAppAttachments;
+            bool blAddByType;
             bool blAddWithStatus;
 
-            blAddAppAttachments = CurrentUser.HasAccess("CDR", "Building", "Application Types", strAppType, m_INSP, strInspType, "View Inspection", "View Attachments", "Add");
-            blAddWithStatus = blAddAppAttachments && CurrentUser.HasAccess("CDR", "Building", "Status Codes", m_INSP, "View Inspection", "View Attachments", "Add", "Status", strStatus);
+            blAddByType = CurrentUser.HasAccess("CDR", "Building", "Application Types", strAppType, m_INSP, strInspType, "View Inspection", "View Attachments", "Add");
+            blAddWithStatus = blAddByType && CurrentUser.HasAccess("CDR", "Building", "Status Codes", m_INSP, "View Inspection", "View Attachments", "Add", "Status", strStatus);
 
             AttachmentsCtl oAttachments = (AttachmentsCtl)FindControl(GetDecoratedName("AttachmentsCtl1"));
 
@@ -2220,28 +2220,28 @@ namespace Welririx.CDR.Building
 
          if (!string.IsNullOrEmpty(strAppType.Trim()) && !string.IsNullOrEmpty(strInspType.Trim()) && !string.IsNullOrEmpty(strStatus.Trim()))
          {
-            bool blViewAppDetails;
+            bool blViewByType;
             bool blViewWithStatus;
 
-            blViewAppDetails = CurrentUser.HasAccess("CDR", "Building", "Application Types", strAppType, m_INSP, strInspType, "View Inspection", "View Application Details", "View Application Details");
-            blViewWithStatus = blViewAppDetails && CurrentUser.HasAccess("CDR", "Building", "Status Codes", m_INSP, "View Inspection", "View Application Details", "View", "Status", strStatus);
+            blViewByType = CurrentUser.HasAccess("CDR", "Building", "Application Types", strAppType, m_INSP, strInspType, "View Inspection", "View Application Details", "View Application Details");
+            blViewWithStatus = blViewByType && CurrentUser.HasAccess("CDR", "Building", "Status Codes", m_INSP, "View Inspection", "View Application Details", "View", "Status", strStatus);
 
 
-            bool blDeleteAppAttachments;
+            bool blDeleteByType;
             bool blDeleteWithStatus;
 
-            blDeleteAppAttachments = CurrentUser.HasAccess("CDR", "Building", "Application Types", strAppType, m_INSP, strInspType, "View Inspection", "View Application Details", "Delete");
-            blDeleteWithStatus = blDeleteAppAttachments && CurrentUser.HasAccess("CDR", "Building", "Status Codes", m_INSP, "View Inspection", "View Application Details", "Delete", "Status", strStatus);
+            blDeleteByType = CurrentUser.HasAccess("CDR", "Building", "Application Types", strAppType, m_INSP, strInspType, "View Inspection", "View Application Details", "Delete");
+            blDeleteWithStatus = blDeleteByType && CurrentUser.HasAccess("CDR", "Building", "Status Codes", m_INSP, "View Inspection", "View Application Details", "Delete", "Status", strStatus);
 
 
-            bool blAddAppAttachments;
+            bool blAddByType;
             bool blAddWithStatus;
 
-            blAddAppAttachments = CurrentUser.HasAccess("CDR", "Building", "Application Types", strAppType, m_INSP, strInspType, "View Inspection", "View Application Details", "Add");
-            blAddWithStatus = blAddAppAttachments && CurrentUser.HasAccess("CDR", "Building", "Status Codes", m_INSP, "View Inspection", "View Application Details", "Add", "Status", strStatus);
+            blAddByType = CurrentUser.HasAccess("CDR", "Building", "Application Types", strAppType, m_INSP, strInspType, "View Inspection", "View Application Details", "Add");
+            blAddWithStatus = blAddByType && CurrentUser.HasAccess("CDR", "Building", "Status Codes", m_INSP, "View Inspection", "View Application Details", "Add", "Status", strStatus);
 
-            string appDetailsGridMoniker = "gridApplicationDetails";
-            Grid oGridApplicationDetails = (Grid)FindControl(GetDecoratedName(appDetailsGridMoniker));
+            string appDetailsGridId = "gridApplicationDetails";
+            Grid oGridApplicationDetails = (Grid)FindControl(GetDecoratedName(appDetailsGridId));
             if (oGridApplicationDetails != null)
             {
                oGridApplicationDetails.ViewAccessID = blViewWithStatus ? 0 : -1;
@@ -2250,12 +2250,12 @@ namespace Welririx.CDR.Building
             }
             else
             {
-               GridState gridState = GetControlValueContaining<GridState>(GetDecoratedName(appDetailsGridMoniker));
+               GridState gridState = GetControlValueContaining<GridState>(GetDecoratedName(appDetailsGridId));
                if (gridState != null)
                {
                   gridState.CanDelete = blDeleteWithStatus;
                   gridState.CanAdd = blAddWithStatus;
-                  result += ShowControl(GetDecoratedName(appDetailsGridMoniker) + "_Outer", blViewWithStatus);
+                  result += ShowControl(GetDecoratedName(appDetailsGridId) + "_Outer", blViewWithStatus);
                }
             }
          }
@@ -2285,28 +2285,28 @@ namespace Welririx.CDR.Building
 
          if (!string.IsNullOrEmpty(strAppType.Trim()) && !string.IsNullOrEmpty(strInspType.Trim()) && !string.IsNullOrEmpty(strStatus.Trim()))
          {
-            bool blViewAppDetails;
+            bool blViewByType;
             bool blViewWithStatus;
 
-            blViewAppDetails = CurrentUser.HasAccess("CDR", "Building", "Application Types", strAppType, m_INSP, strInspType, "View Inspection", "View Inspection Details", "View Inspection Details");
-            blViewWithStatus = blViewAppDetails && CurrentUser.HasAccess("CDR", "Building", "Status Codes", m_INSP, "View Inspection", "View Inspection Details", "View", "Status", strStatus);
+            blViewByType = CurrentUser.HasAccess("CDR", "Building", "Application Types", strAppType, m_INSP, strInspType, "View Inspection", "View Inspection Details", "View Inspection Details");
+            blViewWithStatus = blViewByType && CurrentUser.HasAccess("CDR", "Building", "Status Codes", m_INSP, "View Inspection", "View Inspection Details", "View", "Status", strStatus);
 
 
-            bool blDeleteAppAttachments;
+            bool blDeleteByType;
             bool blDeleteWithStatus;
 
-            blDeleteAppAttachments = CurrentUser.HasAccess("CDR", "Building", "Application Types", strAppType, m_INSP, strInspType, "View Inspection", "View Inspection Details", "Delete");
-            blDeleteWithStatus = blDeleteAppAttachments && CurrentUser.HasAccess("CDR", "Building", "Status Codes", m_INSP, "View Inspection", "View Inspection Details", "Delete", "Status", strStatus);
+            blDeleteByType = CurrentUser.HasAccess("CDR", "Building", "Application Types", strAppType, m_INSP, strInspType, "View Inspection", "View Inspection Details", "Delete");
+            blDeleteWithStatus = blDeleteByType && CurrentUser.HasAccess("CDR", "Building", "Status Codes", m_INSP, "View Inspection", "View Inspection Details", "Delete", "Status", strStatus);
 
 
-            bool blAddAppAttachments;
+            bool blAddByType;
             bool blAddWithStatus;
 
-            blAddAppAttachments = CurrentUser.HasAccess("CDR", "Building", "Application Types", strAppType, m_INSP, strInspType, "View Inspection", "View Inspection Details", "Add");
-            blAddWithStatus = blAddAppAttachments && CurrentUser.HasAccess("CDR", "Building", "Status Codes", m_INSP, "View Inspection", "View Inspection Details", "Add", "Status", strStatus);
+            blAddByType = CurrentUser.HasAccess("CDR", "Building", "Application Types", strAppType, m_INSP, strInspType, "View Inspection", "View Inspection Details", "Add");
+            blAddWithStatus = blAddByType && CurrentUser.HasAccess("CDR", "Building", "Status Codes", m_INSP, "View Inspection", "View Inspection Details", "Add", "Status", strStatus);
 
-            string inspDetailsGridMoniker = "gridInspectionDetails";
-            Grid oGridInspDetails = (Grid)FindControl(GetDecoratedName(inspDetailsGridMoniker));
+            string inspDetailsGridId = "gridInspectionDetails";
+            Grid oGridInspDetails = (Grid)FindControl(GetDecoratedName(inspDetailsGridId));
             if (oGridInspDetails != null)
             {
                oGridInspDetails.ViewAccessID = blViewWithStatus ? 0 : -1;
@@ -2315,12 +2315,12 @@ namespace Welririx.CDR.Building
             }
             else
             {
-               GridState gridState = GetControlValueContaining<GridState>(GetDecoratedName(inspDetailsGridMoniker));
+               GridState gridState = GetControlValueContaining<GridState>(GetDecoratedName(inspDetailsGridId));
                if (gridState != null)
                {
                   gridState.CanDelete = blDeleteWithStatus;
                   gridState.CanAdd = blAddWithStatus;
-                  result += ShowControl(GetDecoratedName(inspDetailsGridMoniker) + "_Outer", blViewWithStatus);
+                  result += ShowControl(GetDecoratedName(inspDetailsGridId) + "_Outer", blViewWithStatus);
                }
             }
          }
@@ -2379,7 +2379,7 @@ namespace Welririx.CDR.Building
       /// <summary>
       /// Shows or hides each tab in tpInspApplInfo. A tab is shown only when the user has both the
       /// application type path right and the status code path right for the current application
-      /// status. blAllTabsHidden ends up true when at least one tab is visible. Only when no tab is
+      /// status. blAnyTabVisible ends up true when at least one tab is visible. Only when no tab is
       /// visible does the placeholder tabPageHidden appear, become current, and disable the reports
       /// button.
       /// </summary>
@@ -2390,48 +2390,48 @@ namespace Welririx.CDR.Building
          bool blViewDetail;
          string strBaseAccessPath = "CDR/Building/Application Types/" + apType + "/Inspection/" + inspType + "/View Inspection/";
 
-         bool blAllTabsHidden = false;
+         bool blAnyTabVisible = false;
 
          blViewDetail = CurrentUser.HaveAccRight(strBaseAccessPath + "View Inspection Details/View Inspection Details", "CDR/Building/Status Codes/Inspection/View Inspection/View Inspection Details/View/Status/" + oInspection.BuildingApplication.BuildingApplicationStatus.Code);
          result += Page.AddCommand(new CmdShowTab("tpInspApplInfo", "tpgApplViewer9", blViewDetail));
          if (blViewDetail)
          {
-            blAllTabsHidden = true;
+            blAnyTabVisible = true;
          }
 
          blViewDetail = CurrentUser.HaveAccRight(strBaseAccessPath + "View Application Details/View Application Details", "CDR/Building/Status Codes/Inspection/View Inspection/View Application Details/View/Status/" + oInspection.BuildingApplication.BuildingApplicationStatus.Code);
          result += Page.AddCommand(new CmdShowTab("tpInspApplInfo", "tpgApplViewer8", blViewDetail));
          if (blViewDetail)
          {
-            blAllTabsHidden = true;
+            blAnyTabVisible = true;
          }
 
          blViewDetail = CurrentUser.HaveAccRight(strBaseAccessPath + "View Attachments/View Attachments", "CDR/Building/Status Codes/Inspection/View Inspection/View Attachments/View/Status/" + oInspection.BuildingApplication.BuildingApplicationStatus.Code);
          result += Page.AddCommand(new CmdShowTab("tpInspApplInfo", "tabPage6", blViewDetail));
          if (blViewDetail)
          {
-            blAllTabsHidden = true;
+            blAnyTabVisible = true;
          }
 
          blViewDetail = CurrentUser.HaveAccRight(strBaseAccessPath + "View Log/View Log", "CDR/Building/Status Codes/Inspection/View Inspection/View Log/View Log/View/Status/" + oInspection.BuildingApplication.BuildingApplicationStatus.Code);
          result += Page.AddCommand(new CmdShowTab("tpInspApplInfo", "tabPage7", blViewDetail));
          if (blViewDetail)
          {
-            blAllTabsHidden = true;
+            blAnyTabVisible = true;
          }
 
          blViewDetail = CurrentUser.HaveAccRight(strBaseAccessPath + "View Code Violations/View Code Violations", "CDR/Building/Status Codes/Inspection/View Inspection/View Code Violations/View Code Violations/View/Status/" + oInspection.BuildingApplication.BuildingApplicationStatus.Code);
          result += Page.AddCommand(new CmdShowTab("tpInspApplInfo", "tabPage5", blViewDetail));
          if (blViewDetail)
          {
-            blAllTabsHidden = true;
+            blAnyTabVisible = true;
          }
 
          blViewDetail = CurrentUser.HaveAccRight(strBaseAccessPath + "View Results/View Results", "CDR/Building/Status Codes/Inspection/View Inspection/View Results/View/Status/" + oInspection.BuildingApplication.BuildingApplicationStatus.Code);
          result += Page.AddCommand(new CmdShowTab("tpInspApplInfo", "tabPage4", blViewDetail));
          if (blViewDetail)
          {
-            blAllTabsHidden = true;
+            blAnyTabVisible = true;
          }
 
          // The site tab also needs its milestone constraint. When SiteInformation is NotRequired
@@ -2470,21 +2470,21 @@ namespace Welririx.CDR.Building
          result += Page.AddCommand(new CmdShowTab("tpInspApplInfo", "tabPage3", blViewDetail));
          if (blViewDetail)
          {
-            blAllTabsHidden = true;
+            blAnyTabVisible = true;
          }
 
          blViewDetail = CurrentUser.HaveAccRight(strBaseAccessPath + "View Application Information/View Application Information", "CDR/Building/Status Codes/Inspection/View Inspection/View Application Information/View/Status/" + oInspection.BuildingApplication.BuildingApplicationStatus.Code);
          result += Page.AddCommand(new CmdShowTab("tpInspApplInfo", "tabPage2", blViewDetail));
          if (blViewDetail)
          {
-            blAllTabsHidden = true;
+            blAnyTabVisible = true;
          }
 
          blViewDetail = CurrentUser.HaveAccRight(strBaseAccessPath + "View Building Inspection/View Building Inspection", "CDR/Building/Status Codes/Inspection/View Inspection/View Building Inspection/View/Status/" + oInspection.BuildingApplication.BuildingApplicationStatus.Code);
          result += Page.AddCommand(new CmdShowTab("tpInspApplInfo", "tabPage1", blViewDetail));
          if (blViewDetail)
          {
-            blAllTabsHidden = true;
+            blAnyTabVisible = true;
          }
 
          bool blViewHistory;
@@ -2496,10 +2496,10 @@ namespace Welririx.CDR.Building
          result += Page.AddCommand(new CmdShowTab("tpInspApplInfo", "tabHistory", blViewDetail));
          if (blViewDetail)
          {
-            blAllTabsHidden = true;
+            blAnyTabVisible = true;
          }
 
-         if (blAllTabsHidden)
+         if (blAnyTabVisible)
          {
             result += Page.AddCommand(new CmdShowTab("tpInspApplInfo", "tabPageHidden", false));
          }
